@@ -1,0 +1,9 @@
+namespace Updater
+{
+    internal class FileDownloadAndValidation
+    {
+        public bool IsFileDownloaded { get; set; }
+
+        public bool IsFileValidated { get; set; }
+    }
+}

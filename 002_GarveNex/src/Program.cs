@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace GarveNex
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            // The import worker is created and started before the single-instance check, so a
+            // second copy briefly starts its own worker before it returns.
+            ImportWorker.Worker = new System.ComponentModel.BackgroundWorker();
+            ImportWorker.Worker.DoWork += new System.ComponentModel.DoWorkEventHandler(ImportWorker.Worker_DoWork);
+            ImportWorker.Worker.WorkerSupportsCancellation = true;
+            ImportWorker.Worker.RunWorkerAsync();
+
+            var fileName = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
+            // The count includes this process, so more than one means another copy with the same
+            // executable name is already running.
+            if (Process.GetProcessesByName(fileName).Count() > 1)
+            {
+                return;
+            }
+            Application.Run(new MainForm());
+            // Reached only after the main form closes; it requests cancellation, and the worker
+            // has to check for it to stop.
+            ImportWorker.Worker.CancelAsync();
+        }
+    }
+}

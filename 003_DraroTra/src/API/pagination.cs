@@ -1,0 +1,8 @@
+namespace DraroTra.API
+{
+    public class pagination
+    {
+        public int page { get; set; }
+        public int totalPageCount { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace OrchidDALBase
+{
+    public enum ConnectionType
+    {
+        SQLServer,
+        SQLite
+    }
+}

@@ -1,0 +1,10 @@
+namespace OrchidDALBase
+{
+    public enum MessageType
+    {
+        Error,
+        Warning,
+        Information,
+        Success
+    }
+}
