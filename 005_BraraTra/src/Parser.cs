@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 using BeltaTix.Mapping;
 using System.IO;
 using BeltaTix.Reports;
-using BeltaTix.Control;
+using Utils = BeltaTix.Utils;
 
 namespace BraraTra
 {
@@ -472,7 +472,7 @@ namespace BraraTra
         #endregion
 
 
-        public static string CleanInvalidXmlChars(string text)
+        public static string CleanInvalidXmlChars(this string text)
         {
             //removing control characters from string
             var invalidRegStr = @"&#4;" + "\x05"; //we only accept this control char if it comes with &#4;

@@ -7,7 +7,6 @@ using System.Net;
 using System.Security;
 using System.Xml;
 using BeltaTix;
-using BeltaTix.Control;
 using BeltaTix.Reports;
 
 namespace BraraTra

@@ -1,4 +1,3 @@
-using Dapper.Contrib.Extensions;
 using OrchidDALBase;
 using System;
 namespace PriroLio.Models

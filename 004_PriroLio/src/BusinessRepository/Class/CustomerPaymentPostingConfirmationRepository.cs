@@ -3,7 +3,6 @@ using PriroLio.Models;
 using PriroLio.Models.ViewModels;
 using PriroLio.QueryHelperMethods;
 using Dapper;
-using Dapper.Contrib.Extensions;
 using OrchidDALBase;
 using System.Collections.Generic;
 

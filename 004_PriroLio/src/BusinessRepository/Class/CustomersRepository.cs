@@ -1,7 +1,6 @@
 using PriroLio.BusinessRepository.Interface;
 using PriroLio.Models;
 using Dapper;
-using Dapper.Contrib.Extensions;
 using OrchidDALBase;
 
 namespace PriroLio.BusinessRepository.Class

@@ -1,0 +1,10 @@
+using PriroLio.Models;
+using OrchidDALBase;
+using System;
+
+namespace PriroLio.BusinessRepository.Interface
+{
+    public interface ILedgerRepository : IRepository<Ledgers>, IDisposable
+    {
+    }
+}
