@@ -333,7 +333,7 @@ namespace BraraTra
                     
                     if (node != null)
                     {
-                        string value = node.InnerText;
+                        string value = node.InnerText.Trim();
                         
                         if (!string.IsNullOrEmpty(value))
                         {

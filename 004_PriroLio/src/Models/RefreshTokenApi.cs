@@ -4,7 +4,7 @@ using System;
 namespace PriroLio.Models
 {
     /// <summary>
-    /// Only Id is public. Token is private.
+    /// A stored refresh token.
     /// </summary>
     [ModelAttributes(Key = "Id", TableName = "RefreshTokenApi")]
     public class RefreshTokenApi
@@ -12,7 +12,7 @@ namespace PriroLio.Models
         #region Properties
 
         public Guid Id { get; set; }
-        private string Token { get; set; }
+        public string Token { get; set; }
 
         #endregion
     }
