@@ -69,6 +69,7 @@ CREATE TABLE IF NOT EXISTS CustomerOrder (
     Guid TEXT,
     OtherReference TEXT,
     TermsOfDelivery TEXT,
+    VoucherGuid TEXT,
     RetryCount NUMERIC,
     ImportedOn TEXT,
     IsPosted INTEGER,

@@ -4,7 +4,7 @@ using System.Dynamic;
 using System.IO;
 using System.Net;
 using DraroTra.Utils;
-using DraroTra.Utils.Enum;
+using static DraroTra.Utils.Enum;
 using DraroTra.Helpers;
 using PriroLio.UnitOfWork;
 using Newtonsoft.Json;

@@ -59,6 +59,22 @@ namespace DraroTra.API
     }
 
     /// <summary>
+    /// One item line of an invoice as sent to the cloud.
+    /// </summary>
+    public class salesInvoiceitemLines
+    {
+        public string itemId { get; set; }
+        public string itemName { get; set; }
+        public string ledgerName { get; set; }
+        public decimal qty { get; set; }
+        public decimal rate { get; set; }
+        public decimal amount { get; set; }
+        public decimal discount { get; set; }
+        public decimal taxRate { get; set; }
+        public string hsnCode { get; set; }
+    }
+
+    /// <summary>
     /// One tax or charge line of an invoice. The amount is held as decimal to avoid binary rounding
     /// on money values.
     /// </summary>

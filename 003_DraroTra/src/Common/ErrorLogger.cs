@@ -35,7 +35,7 @@ namespace DraroTra.Common
 
                 // A new unit of work per call. Add runs inside the using block before it is
                 // disposed.
-                using (var unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.LocalWindowsLogon))
+                using (var unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                 {
                     var errorLog = new ErrorLog();
                     errorLog.API = apiName;

@@ -16,6 +16,7 @@ namespace DraroTra.Common
         public static string TallyIp { get; set; }
         public static string TallyPort { get; set; }
         public static string ConnectionString { get; set; }
+        public static OrchidDALBase.ConnectionType TallyServerDatabaseType { get; } = OrchidDALBase.ConnectionType.SQLite;
         public static int SyncFrequency { get; set; }
         public static bool IsCompanyOpen { get; set; }
         public static bool ProductMaster { get; set; }
@@ -26,9 +27,9 @@ namespace DraroTra.Common
         public static bool CustomerPayment { get; set; }
         public static bool Stock { get; set; }
         /// <summary>
-        /// The setter ignores its value, so BaseUrl always returns the trimmed baseUrl constant.
+        /// Defaults to the trimmed baseUrl constant; a value set here replaces it.
         /// </summary>
-        public static string BaseUrl { get => baseUrl.Trim(); set { } }
+        public static string BaseUrl { get; set; } = baseUrl.Trim();
         public const string Key = "<ENCRYPTION_KEY>";
         public const string IV = "<ENCRYPTION_IV>";
         public static string SALT = "<SALT>";

@@ -6,7 +6,6 @@ using PriroLio.Models;
 using PriroLio.UnitOfWork;
 using NLog;
 using BraraTra;
-using BraraTra.Ext;
 using BraraTra.TallyUtils;
 using BeltaTix.Transactions;
 using BeltaTix.Utils;
@@ -16,6 +15,11 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml;
+using TallyConnector = DraroTra.Tally.TallyConnector;
+using TallyUtil = BraraTra.TallyUtils.TallyUtil;
+using TallyAmount = BeltaTix.Utils.TallyAmount;
+using TallyQuantity = BeltaTix.Utils.TallyQuantity;
+using TallyRate = BeltaTix.Utils.TallyRate;
 
 namespace DraroTra.Export
 {
@@ -61,7 +65,7 @@ namespace DraroTra.Export
             string response = string.Empty;
             try
             {
-                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLCLIENT))
+                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                 {
                     // This is a deferred LINQ query, so every Count() and Where() below runs
                     // GetList() again. It picks only today's rows for this company that have not
@@ -439,7 +443,7 @@ namespace DraroTra.Export
             string response = string.Empty;
             try
             {
-                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLCLIENT))
+                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                 {
                     IEnumerable<DayStatus> dayStatuses = uow.DayStatus.GetList().Where(x => !x.IsPostedToNewRelic &&
                                                                                             !x.IsPostedToElmeRen &&

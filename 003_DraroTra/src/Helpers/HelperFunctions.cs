@@ -1,8 +1,6 @@
 using DraroTra.Common;
-using DraroTra.Companies;
 using DraroTra.Helpers;
 using NLog;
-using OrchidCore.Data;
 using System;
 using System.Globalization;
 using SessionC = DraroTra.Common.Session;
@@ -62,6 +60,16 @@ namespace DraroTra.Helpers
                 DateTime date3 = new DateTime(2000, 1, 1);
                 return date3;
             }
+        }
+
+        internal static DateTime GetStartDate(DateTime date)
+        {
+            return date.Date;
+        }
+
+        internal static DateTime GetEndDate(DateTime date)
+        {
+            return date.Date.AddDays(1).AddTicks(-1);
         }
     } 
 }

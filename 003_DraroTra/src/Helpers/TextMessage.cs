@@ -60,6 +60,7 @@ namespace DraroTra.Helpers
         /// </summary>
         public static readonly string LogsLastDateTimeForLogs = "LogsLastDateTimeForLogs";
         public static readonly string DayStatusLastPostedDateTime = "DayStatusLastPostedDateTime";
+        public static readonly string ItemMasterNameString = "PRODUCT_FILTER";
 
         //SM Variables
         public static readonly string ApiLog = "ApiLog";

@@ -41,6 +41,7 @@ namespace PriroLio.Models
         /// </summary>
         public string ElmerenOrderId { get; set; }
         public string Guid { get; set; }
+        public string VoucherGuid { get; set; }
         public string OtherReference { get; set; }
         public string TermsOfDelivery { get; set; }
         public decimal RetryCount { get; set; }
