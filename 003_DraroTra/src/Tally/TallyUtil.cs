@@ -288,10 +288,10 @@ namespace DraroTra.Tally
                 ForeignCurrencyAmount = negativeValue ? decimal.Parse(convertedValue) * decimal.MinusOne : decimal.Parse(convertedValue),
             };
 
-            if (!string.IsNullOrEmpty(toBaseCurrencyRate))
+            if (!string.IsNullOrEmpty(toBaseCurrencyRate) && toBaseCurrencyRate != "0")
                 tallyAmount.Rate = decimal.Parse(toBaseCurrencyRate);
-            else if (toBaseCurrencyRate == "0" && tallyAmount.ForeignCurrencyAmount != 0 && tallyAmount.BaseCurrencyAmount != 0)
-                tallyAmount.Rate = tallyAmount.ForeignCurrencyAmount / tallyAmount.BaseCurrencyAmount;
+            else if (tallyAmount.ForeignCurrencyAmount != 0 && tallyAmount.BaseCurrencyAmount != 0)
+                tallyAmount.Rate = tallyAmount.BaseCurrencyAmount / tallyAmount.ForeignCurrencyAmount;
 
             return tallyAmount;
         }
