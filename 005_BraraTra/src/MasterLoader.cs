@@ -291,6 +291,7 @@ namespace BraraTra
                     if (node != null)
                     {
                         XmlNode nodeMasterID = doc.SelectSingleNode("//MASTERID");
+                        XmlNode nodeParentName = doc.SelectSingleNode("//PRIMARYGROUP");
                         string tallyName = string.Empty;
                         string reservedName = string.Empty;
 
@@ -299,7 +300,7 @@ namespace BraraTra
                         var masterID = nodeMasterID == null ? null : nodeMasterID.InnerText;
 
 
-                        var newMaster = Parser.ParseMasterXML(node.OuterXml, masterType, tallyName, masterID, reservedName, string.Empty);
+                        var newMaster = Parser.ParseMasterXML(node.OuterXml, masterType, tallyName, masterID, reservedName, nodeParentName == null ? string.Empty : nodeParentName.InnerText);
                         masterList.Add(newMaster);
                     }
                 }

@@ -369,8 +369,8 @@ namespace DraroTra.API
                 // HttpWebRequest normally refuses a body on GET. A private framework flag is
                 // switched through reflection to allow it. If that flag is renamed or removed in
                 // the framework, GetProperty or GetField returns null and the call throws, which
-                // lands in the generic catch.
-                if (method == RequestType.GET.ToString())
+                // lands in the generic catch. A GET without a body sends none.
+                if (method == RequestType.GET.ToString() && bytes.Length > 0)
                 {
                     object objMethod = httpWebRequest.GetType().GetProperty("CurrentMethod",
                         BindingFlags.Instance | BindingFlags.NonPublic).GetValue(httpWebRequest);
@@ -383,7 +383,7 @@ namespace DraroTra.API
                         dataStream.Close();
                     }
                 }
-                else
+                else if (method != RequestType.GET.ToString())
                 {
                     using (Stream dataStream = httpWebRequest.GetRequestStream())
                     {
@@ -419,6 +419,7 @@ namespace DraroTra.API
                 }
 
                 var response = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd().Trim();
+                httpWebResponse.Close();
                 _logger.Debug("ApiHelper|" + Session.UserName + "|Response received - " + (isToken ? "[credentials hidden]" : response) + "^");
                 apiResponse.Response = response;
                 _apiCall.Response = response;
@@ -558,6 +559,7 @@ namespace DraroTra.API
                 }
 
                 var response = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd().Trim();
+                httpWebResponse.Close();
                 _logger.Debug("ApiHelper|" + Session.UserName + "|Response received - " + (isToken ? "[credentials hidden]" : response) + "^");
                 apiResponse.Response = response;
                 apiResponse.ExceptionMessage = "";
@@ -674,6 +676,7 @@ namespace DraroTra.API
                     return;
 
                 var response = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd().Trim();
+                httpWebResponse.Close();
 
             }
             catch (WebException)

@@ -39,7 +39,7 @@ namespace DraroTra.Common
         /// </summary>
         public static bool TallyIsEducational { get; set; } = false;
         public static bool IsTallyOpen { get; set; }
-        public const string LogsUrl = "https://log-api.newrelic.com/log/v1?Api-Key=<NEW_RELIC_LICENSE_KEY>";
+        public static string LogsUrl { get; set; } = "https://log-api.newrelic.com/log/v1?Api-Key=<NEW_RELIC_LICENSE_KEY>";
         public static string UserName { get; set; }
         public const string TRACKER_SALT = "<TRACKER_SALT>";
         public static string VersionNo { get; set; }

@@ -1707,7 +1707,7 @@ namespace DraroTra.Utils
 
                 // The log service accepts a batch with 202 Accepted, and only that code counts as
                 // success below.
-                ApiResponse response = RestUtility.PostData(inputDataList, "https://log-api.newrelic.com/log/v1?Api-Key=YOUR_NEW_RELIC_LICENSE_KEY"
+                ApiResponse response = RestUtility.PostData(inputDataList, Session.LogsUrl
                     , Enum.RequestType.Logs, true, true);
 
                 if (response.ResponseCode != HttpStatusCode.Accepted.ToString())
@@ -1779,7 +1779,7 @@ namespace DraroTra.Utils
                 data = Helpers.ReplaceNullsWithEmptyString(data);
 
                 ApiResponse result = RestUtility.PostData(data,
-                    "https://log-api.newrelic.com/log/v1?Api-Key=<NEW_RELIC_API_KEY>",
+                    Session.LogsUrl,
                     Enum.RequestType.Logs, true, true);
                 // The comparison is an exact string match, so any other success code such as "OK"
                 // is treated as a failure and logged.
@@ -1824,7 +1824,7 @@ namespace DraroTra.Utils
                 // Null fields are sent as empty strings so the service receives every key.
                 postDataDynamic = Helpers.ReplaceNullsWithEmptyString(postDataDynamic);
 
-                ApiResponse apiResponse = RestUtility.PostData(postDataDynamic, "https://log-api.newrelic.com/log/v1?Api-Key=YOUR_NEW_RELIC_LICENSE_KEY",
+                ApiResponse apiResponse = RestUtility.PostData(postDataDynamic, Session.LogsUrl,
                     RequestType.Logs, true, true);
 
                 // The log service answers with "Accepted" rather than 200, so only that code
