@@ -36,6 +36,8 @@ namespace StandIns
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            // The same address by name: the program's default Tally address is localhost.
+            listener.Prefixes.Add("http://localhost:" + port + "/");
             listener.Start();
             new Thread(() =>
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using DraroTra.Common;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -14,6 +16,12 @@ namespace GarveNex
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // App.config points the program at its servers; without a setting the code's address stays.
+            Session.BaseUrl = ConfigurationManager.AppSettings["CloudApiUrl"] ?? Session.BaseUrl;
+            Session.LogsUrl = ConfigurationManager.AppSettings["LogsUrl"] ?? Session.LogsUrl;
+            ImportWorker.UpdateFeedUrl = ConfigurationManager.AppSettings["UpdateFeedUrl"] ?? ImportWorker.UpdateFeedUrl;
+            // The worker reads the database, so it is created (or brought to the newest schema) first.
+            GarveNex.DAL.DatabaseSetup.CreateOrUpdate();
             // The import worker is created and started before the single-instance check, so a
             // second copy briefly starts its own worker before it returns.
             ImportWorker.Worker = new System.ComponentModel.BackgroundWorker();

@@ -146,7 +146,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.Local))
+                using (UnitOfWork unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                 {
                     if (chkIsActive.Checked)
                     {
@@ -236,7 +236,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.Local))
+                using (UnitOfWork unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                 {
                     var comp = unitOfWork.Company.GetList().Where(x => x.CompanyName == lblCompanyName.Text).FirstOrDefault();
                     if (comp != null)
@@ -284,7 +284,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.Local))
+                using (UnitOfWork unitOfWork = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                 {
                     try
                     {

@@ -57,7 +57,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.Sql))
+                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     ImportController ctrl = new ImportController();
                     ctrl.UpdateCompanyName();

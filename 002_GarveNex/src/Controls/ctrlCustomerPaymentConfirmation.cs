@@ -37,7 +37,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.Sql))
+                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     var domain = uow.CustomerPaymentPostingConfirmation.GetCustomerPaymentPostingData();
                     this.gridViewCustomerPaymentPostingConfirmation.DataSource = new System.Windows.Forms.BindingSource { DataSource = domain };
@@ -65,7 +65,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.Sql))
+                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     // Only payments not yet posted are passed on, and an empty list is still
                     // handed to UpdateReceipt.
@@ -92,7 +92,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.Sql))
+                using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     List<CustomerPaymentPostingConfirmation> domains = new List<CustomerPaymentPostingConfirmation>();
                     // In cell selection mode SelectedRows stays empty unless whole rows are

@@ -1,9 +1,6 @@
 using DraroTra.Common;
-using DraroTra.DTOs.Common;
 using DraroTra.Import;
-using DraroTra.Report;
 using DraroTra.Tally;
-using PriroLio.Enums;
 using PriroLio.Models;
 using PriroLio.UnitOfWork;
 using System;
@@ -83,7 +80,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SqlConnection))
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     if (!string.IsNullOrEmpty(Session.TallyIp) && !string.IsNullOrEmpty(Session.TallyPort))
                     {
@@ -117,8 +114,8 @@ namespace GarveNex.Controls
 
         private void RefreshAvailableStatus()
         {
-            var connectedImage = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\ConnectedImage3.png";
-            var errorImage = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\ErrorImage1.png";
+            var connectedImage = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "ConnectedImage3.png");
+            var errorImage = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "ErrorImage1.png");
             try
             {
                 Cursor = Cursors.WaitCursor;
@@ -158,7 +155,7 @@ namespace GarveNex.Controls
                 var importController = new ImportController();
                 // This opens its own connection via UnitOfWork.GetConnectionString(), while
                 // CheckActiveCompany uses Session.ConnectionString.
-                using (var uow = new UnitOfWork(UnitOfWork.GetConnectionString(), ConnectionType.SqlConnection))
+                using (var uow = new UnitOfWork(UnitOfWork.GetConnectionString(), ConnectionType.SQLite))
                 {
                     // Keys match case-insensitively ("ip", "Ip" and "IP" all count), and the first
                     // match wins. A missing row falls back to "localhost". The chosen values are
@@ -241,8 +238,8 @@ namespace GarveNex.Controls
         /// </summary>
         private void refershTimer_Tick(object sender, EventArgs e)
         {
-            var connectedImage = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\ConnectedImage3.png";
-            var errorImage = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\ErrorImage1.png";
+            var connectedImage = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "ConnectedImage3.png");
+            var errorImage = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "ErrorImage1.png");
             RefreshTallyStatus(connectedImage, errorImage);
             RefreshInternetStatus(connectedImage, errorImage);
         }
@@ -260,7 +257,7 @@ namespace GarveNex.Controls
         private void linkLabelHelpDocument_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             var pdfProcess = new Process();
-            pdfProcess.StartInfo.FileName = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\TallyConnectivityHelpGuide-ElmeRenTallyConnector.pdf";
+            pdfProcess.StartInfo.FileName = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "TallyConnectivityHelpGuide-ElmeRenTallyConnector.pdf");
             // The PDF is opened through the shell's "Open" verb, so it depends on a registered PDF
             // handler. Any start failure is logged and shown to the user.
             pdfProcess.StartInfo.Verb = "Open";
@@ -286,8 +283,8 @@ namespace GarveNex.Controls
             {
                 Cursor.Current = Cursors.WaitCursor;
 
-                var connectedImage = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\ConnectedImage3.png";
-                var errorImage = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + "\\Resources\\ErrorImage1.png";
+                var connectedImage = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "ConnectedImage3.png");
+                var errorImage = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Resources", "ErrorImage1.png");
                 // Only Tally status is rechecked here. Internet status waits for the timer or the
                 // next LoadData.
                 RefreshTallyStatus(connectedImage, errorImage);

@@ -90,7 +90,7 @@ namespace GarveNex.Controls
 
                 // The unit of work stays open for both PostLogs calls and is disposed before the
                 // catch block runs.
-                using (new UnitOfWork(Session.ConnectionString, ConnectionType.SqlServer))
+                using (new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     if (ImportWorker.PostLogs())
                     {
@@ -132,7 +132,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (var unitOfWork = new UnitOfWork(Session.ConnectionString, ConnectionType.SqlServer))
+                using (var unitOfWork = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     // Disposing the unit of work does not touch the grid, which keeps the
                     // BindingSource already assigned to it.
@@ -188,7 +188,7 @@ namespace GarveNex.Controls
         {
             try
             {
-                using (var unitOfWork = new UnitOfWork(Session.ConnectionString, ConnectionType.SqlServer))
+                using (var unitOfWork = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     var errorLogList = unitOfWork.ErrorLog.GetErrorLogFullData();
 

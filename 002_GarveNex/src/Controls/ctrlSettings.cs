@@ -1,6 +1,4 @@
 using GarveNex.Utils;
-using DraroTra.Models;
-using DraroTra.SyncWorkers;
 using PriroLio.UnitOfWork;
 using NLog;
 using OrchidDALBase;

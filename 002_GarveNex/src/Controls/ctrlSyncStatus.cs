@@ -106,7 +106,7 @@ namespace GarveNex.Controls
         {
             // Each refresh opens and disposes its own unit of work, so nothing read here is kept
             // between ticks.
-            using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SqlServer))
+            using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
             {
                 //To check the sync status
                 this.lblOutstandingsStatus.Text = this.GetAndSetSyncStatusValue(uow, TextMessageHelper.Outstandings);
@@ -130,7 +130,7 @@ namespace GarveNex.Controls
         {
             // A separate unit of work from LoadSyncStatusData, so error text is read again rather
             // than reused from the status read.
-            using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SqlServer))
+            using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
             {
                 //To check the error status            
                 this.lblOutstandingsError.Text = this.GetErrorStatus(uow, TextMessageHelper.Outstandings);

@@ -3,7 +3,7 @@ using GarveNex.DAL;
 using DraroTra.API;
 using DraroTra.Common;
 using DraroTra.Utils;
-using DraroTra.Utils.Enum;
+using static DraroTra.Utils.Enum;
 using PriroLio.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using DraroTra.Common;
+using GarveNex;
+using GarveNex.DAL;
+using Xunit;
+
+// The program keeps its state in statics (Session, the database path): one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ConnectorTests
+{
+    /// <summary>
+    /// The stand-ins of stubs/ started once in this process, and the program's settings pointed at them the way
+    /// GarveNex's App.config does.
+    /// </summary>
+    static class ProgramFixture
+    {
+        static readonly Lazy<bool> standIns = new Lazy<bool>(() =>
+        {
+            StandIns.Program.StartAll();
+            return true;
+        });
+
+        public static void StartStandIns()
+        {
+            _ = standIns.Value;
+            Session.BaseUrl = "http://127.0.0.1:" + StandIns.Program.CloudPort + "/v1/";
+            Session.LogsUrl = "http://127.0.0.1:" + StandIns.Program.LogPort + "/log/v1";
+            ImportWorker.UpdateFeedUrl = "http://127.0.0.1:" + StandIns.Program.UpdatePort + "/feed.xml";
+        }
+
+        /// <summary>The program's first start: a new database where the program keeps it.</summary>
+        public static string FirstStart()
+        {
+            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GarveNex", "Database", "GarveNex.db");
+            if (File.Exists(file))
+                File.Delete(file);
+            DatabaseSetup.CreateOrUpdate();
+            return file;
+        }
+    }
+}
