@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using DraroTra.Common;
 using GarveNex;
 using GarveNex.DAL;
@@ -38,6 +42,27 @@ namespace ConnectorTests
                 File.Delete(file);
             DatabaseSetup.CreateOrUpdate();
             return file;
+        }
+    
+        /// <summary>
+        /// Runs action on this thread while every message box it opens is answered with answer; returns their texts.
+        /// </summary>
+        public static List<string> AnsweringMessageBoxes(Action action, DialogResult answer = DialogResult.OK)
+        {
+            var texts = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(x => x.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                    box.DialogResult = answer;
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Dispose(); }
+            return texts;
         }
     }
 }
