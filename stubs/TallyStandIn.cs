@@ -12,7 +12,8 @@
 //                                          Categories, Stock Items, Units) with ALTERID > SVALTERID, one TALLYMESSAGE each;
 //                                          a ledger also gets PRIMARYGROUP (its top group, worked out from the groups).
 //   TYPE Collection (Remote Collection) -> TYPE Company: the open companies; another master type: those with
-//                                          $AlterID > n (the SYSTEM formula), only the NATIVEMETHOD fields ("*" = all),
+//                                          $AlterID > n (the SYSTEM formula), only the NATIVEMETHOD fields ("*" = all;
+//                                          a ledger keeps its PRIMARYGROUP),
 //                                          under DATA/COLLECTION, each in a TALLYMESSAGE (as 005's loader looks for).
 //   REPORTNAME CompanyInfo              -> <CMPDETAILS> of COMPANYNAME.
 //   ID Ledger Wise Trial Balance        -> closing balance a ledger (opening + vouchers dated up to SVTODATE; orders,
@@ -176,7 +177,7 @@ namespace StandIns
             long after = formula == null ? long.MinValue : long.Parse(formula.Groups[1].Value, Inv);
             var fields = new HashSet<string>(req.Descendants("NATIVEMETHOD").Select(e => e.Value), StringComparer.OrdinalIgnoreCase);
             var rows = company.Masters.Where(m => m.Name == tag && Num(Val(m, "ALTERID")) > after).Select(m => WithPrimaryGroup(company, m))
-                .Select(m => Message(new XElement(m.Name, m.Attributes(), m.Elements().Where(e => fields.Contains("*") || fields.Contains(e.Name.LocalName)))));
+                .Select(m => Message(new XElement(m.Name, m.Attributes(), m.Elements().Where(e => fields.Contains("*") || fields.Contains(e.Name.LocalName) || e.Name == "PRIMARYGROUP"))));
             return Data(new XElement("COLLECTION", rows));
         }
 

@@ -29,7 +29,6 @@ namespace GarveNex
     {
         private static Logger _logger = LogManager.GetLogger("AppLog");
         private static Logger _updateLogger = LogManager.GetLogger("UpdateLog");
-        private const string NotStartedMessage = "Process is not started yet";
         private const string LogRecordDateFormat = "yyyy-MM-dd HH:mm:ss.fff";
 
         public static BackgroundWorker Worker { get; set; }
@@ -124,7 +123,7 @@ namespace GarveNex
                             CompanyId = company.Guid,
                             CompanyName = company.CompanyName,
                             StatusType = statusType,
-                            Message = NotStartedMessage,
+                            Message = string.Empty,
                         });
                     }
                 }

@@ -402,9 +402,10 @@ namespace GarveNex.Controls
         {
             if (MessageBox.Show("Do you want to cancel?", "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                // Cancelling adds a fresh instance on top of the parent and does not remove this
-                // one. The new instance's load handler rereads the stored settings, which discards
-                // any unsaved edits.
+                // Cancelling hides this instance (it is not removed) and adds a fresh one to the
+                // parent. The new instance's load handler rereads the stored settings, which
+                // discards any unsaved edits.
+                Hide();
                 ctrlSettings userControl = new ctrlSettings();
 
                 this.Parent.Controls.Add(userControl);

@@ -58,6 +58,8 @@ namespace GarveNex.DAL
                 {
                     { TextMessageHelper.Process_Customer_Time, DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss") },
                     { TextMessageHelper.Process_Item_Time, DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss") },
+                    { TextMessageHelper.Process_Customer_Status, "False" },
+                    { TextMessageHelper.Process_Item_Status, "False" },
                     { "IP", "localhost" },
                     { "PORT", "9000" },
                     { "FREQUENCY", "5" },

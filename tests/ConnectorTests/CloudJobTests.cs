@@ -1,0 +1,319 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Windows.Forms;
+using DraroTra.API;
+using DraroTra.Common;
+using GarveNex;
+using GarveNex.Controls;
+using GarveNex.Forms;
+using Newtonsoft.Json.Linq;
+using OrchidDALBase;
+using PriroLio.Models;
+using PriroLio.UnitOfWork;
+using StandIns;
+using Xunit;
+
+namespace ConnectorTests
+{
+    /// <summary>The jobs that go through the cloud API, run against its stand-in.</summary>
+    public class CloudJobTests
+    {
+        const string User = "demo@example.com", Password = "demo123";
+        const string CompanyGuid = "demo-traders-tally-guid";
+
+        /// <summary>A first start signed in against the cloud stand-in, as the sign-in window does it.</summary>
+        static void SignedIn()
+        {
+            ProgramFixture.StartStandIns();
+            ProgramFixture.FirstStart();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                var login = uow.Login.GetList().Single();
+                login.UserName = User;
+                uow.Login.Update(login);
+            }
+            Assert.True(RestUtility.GetToken(User, Session.BaseUrl + "login", Password, null, true));
+        }
+
+        static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+        static void Click(object owner, string handler) =>
+            owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { null, null });
+
+        /// <summary>The main window, shown, with the screen of a menu link open.</summary>
+        static MainForm OpenFromMenu(string link)
+        {
+            var form = new MainForm();
+            form.Show();
+            Application.DoEvents();
+            Click(form, link);
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>The settings the cloud stand-in holds now.</summary>
+        static JObject CloudSettings()
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers["Authorization"] = "Bearer " + Session.Token;
+                return (JObject)JObject.Parse(client.DownloadString(Session.BaseUrl + "tally/setting"))["data"];
+            }
+        }
+
+        static JArray Received(string endpoint)
+        {
+            lock (CloudApiStandIn.Gate)
+                return (JArray)CloudApiStandIn.Received[endpoint].DeepClone();
+        }
+
+        /// <summary>The company stubs/data/cloud/*.json name, stored as a Tally sync would store it, every module on.</summary>
+        static void AddCompany(UnitOfWork uow) => uow.Company.Add(new Company
+        {
+            Id = Guid.NewGuid(), CompanyName = "Demo Traders", Guid = CompanyGuid, IsActive = true,
+            ProductMaster = true, CustomerMaster = true, CustomerInvoice = true, CustomerOrder = true,
+            CustomerPayment = true, CustomerOutstanding = true, Stock = true, OrderStatus = true,
+        });
+
+        [Fact]
+        public void SignInStoresTheTokenInTheLoginRowAndAWrongPasswordIsRefused()
+        {
+            ProgramFixture.StartStandIns();
+            ProgramFixture.FirstStart();
+            using (var form = new frmLogin())
+            {
+                form.Show();
+                Field<TextBox>(form, "txtUserName").Text = User;
+                Field<TextBox>(form, "txtPassword").Text = "wrong";
+                var messages = ProgramFixture.AnsweringMessageBoxes(() => Click(form, "btnSignIn_Click"));
+                Assert.Equal(new[] { "Sign-in failed: check the user name and password" }, messages);
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                    Assert.Equal("", uow.Login.GetList().Single().Token);
+
+                Field<TextBox>(form, "txtPassword").Text = Password;
+                Assert.Empty(ProgramFixture.AnsweringMessageBoxes(() => Click(form, "btnSignIn_Click")));
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                {
+                    var login = uow.Login.GetList().Single();
+                    Assert.Equal(User, login.UserName);
+                    Assert.False(string.IsNullOrEmpty(login.Token));
+                    Assert.Equal(Session.Token, login.Token);
+                }
+            }
+        }
+
+        [Fact]
+        public void SettingsLoadFromTheCloudTheFirstTimeAndSaveStoresAndPostsThem()
+        {
+            SignedIn();
+            using (var form = OpenFromMenu("linkSettings_LinkClicked"))
+            {
+                var screen = form.Controls.OfType<ctrlSettings>().Single();
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                {
+                    Assert.Equal(Environment.MachineName.ToLower(), uow.Login.GetList().Single().MachineName);
+                    var settings = uow.Settings.GetList().ToList();
+                    Assert.Contains(settings, x => x.Key == "GET_ORDER");
+                    Assert.Equal(settings.Single(x => x.Key == "FREQUENCY").Value, Field<TextBox>(screen, "txtSyncFrequency").Text);
+                    Assert.Equal(settings.Single(x => x.Key == "PORT").Value, Field<TextBox>(screen, "txtTallyPort").Text);
+                }
+                Assert.Equal(Session.VersionNo, Field<Label>(screen, "lblVersionNo").Text);
+
+                Field<TextBox>(screen, "txtTallyIp").Text = "127.0.0.1";
+                Field<TextBox>(screen, "txtSyncFrequency").Text = "7";
+                Field<ComboBox>(screen, "cmbFreqRange").SelectedItem = "Hours";
+                var messages = ProgramFixture.AnsweringMessageBoxes(() => Click(screen, "btnSave_Click"));
+
+                Assert.Equal(new[] { "Settings saved successfully" }, messages);
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                {
+                    var settings = uow.Settings.GetList().ToList();
+                    Assert.Equal("127.0.0.1", settings.Single(x => x.Key == "IP").Value);
+                    Assert.Equal("7", settings.Single(x => x.Key == "FREQUENCY").Value);
+                    Assert.Equal("Hours", settings.Single(x => x.Key == "RANGE").Value);
+                }
+                var cloud = CloudSettings();
+                Assert.Equal("127.0.0.1", (string)cloud["TALLY_IP"]);
+                Assert.Equal("7", (string)cloud["FREQUENCY"]);
+                Assert.Equal("Hours", (string)cloud["RANGE"]);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void SettingsSaveRefusesBlankFieldsAndAnUnreachableTallyAndCancelReloadsTheStoredValues()
+        {
+            SignedIn();
+            using (var form = OpenFromMenu("linkSettings_LinkClicked"))
+            {
+                var screen = form.Controls.OfType<ctrlSettings>().Single();
+                var port = Field<TextBox>(screen, "txtTallyPort");
+
+                port.Text = "";
+                Assert.Equal(new[] { "Tally Port should not be blank" }, ProgramFixture.AnsweringMessageBoxes(() => Click(screen, "btnSave_Click")));
+                port.Text = "9099";
+                Assert.Equal(new[] { "Tally not open for the given IP and Port. Please check Tally configuration and refresh." },
+                    ProgramFixture.AnsweringMessageBoxes(() => Click(screen, "btnSave_Click")));
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                    Assert.Equal("9000", uow.Settings.GetList().Single(x => x.Key == "PORT").Value);
+
+                Assert.Equal(new[] { "Do you want to cancel?" }, ProgramFixture.AnsweringMessageBoxes(() => Click(screen, "btnCancel_Click"), DialogResult.Yes));
+                Application.DoEvents();
+                var shown = form.Controls.OfType<ctrlSettings>().Single(x => x.Visible);
+                Assert.NotSame(screen, shown);
+                Assert.Equal("9000", Field<TextBox>(shown, "txtTallyPort").Text);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void SavingACompanysModuleFlagsPostsThemWithTheSettings()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                AddCompany(uow);
+            using (var form = OpenFromMenu("linkCompanies_LinkClicked"))
+            {
+                var screen = form.Controls.OfType<ctrlCompanies>().Single();
+                var card = screen.Controls.Find("flpCompanies", true).Single().Controls.OfType<ctrlCompanyList>().Single();
+                Field<CheckBox>(card, "chkCustomerOrder").Checked = false;
+                Field<CheckBox>(card, "chkStock").Checked = false;
+
+                var messages = ProgramFixture.AnsweringMessageBoxes(() => Click(card, "btnSave_Click"));
+
+                Assert.Equal(new[] { "Settings for Demo Traders saved successfully !" }, messages);
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                {
+                    var company = uow.Company.GetList().Single();
+                    Assert.False(company.CustomerOrder);
+                    Assert.False(company.Stock);
+                    Assert.True(company.CustomerPayment);
+                }
+                var workflow = CloudSettings()["WORKFLOW"];
+                Assert.False((bool)workflow["GET_ORDER"]);
+                Assert.False((bool)workflow["POST_STOCK"]);
+                Assert.True((bool)workflow["GET_PAYMENT"]);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void PaymentConfirmationListsTheUnpostedRowsAndPostsTheSelectedOnes()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                AddCompany(uow);
+                foreach (var (paymentId, posted) in new[] { ("PAY-9001", false), ("PAY-9002", false), ("PAY-9003", true) })
+                    uow.CustomerPaymentPostingConfirmation.Add(new CustomerPaymentPostingConfirmation
+                    {
+                        Id = Guid.NewGuid(), ElmerenPaymentId = paymentId, CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores",
+                        CustomerName = "Sharma Stores", IsSuccess = true, IsPosted = posted, ImportedOn = DateTime.Now,
+                    });
+            }
+            using (var form = OpenFromMenu("linkPaymentConfirmation_LinkClicked"))
+            {
+                var screen = form.Controls.OfType<ctrlCustomerPaymentConfirmation>().Single();
+                var grid = Field<DataGridView>(screen, "gridViewCustomerPaymentPostingConfirmation");
+                Assert.Equal(2, grid.Rows.Count);
+
+                Guid selected;
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                    selected = uow.CustomerPaymentPostingConfirmation.GetList().Single(x => x.ElmerenPaymentId == "PAY-9002").Id;
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().Single(x => (Guid)x.Cells["Id"].Value == selected).Cells["CompanyName"].Selected = true;
+                int before = Received("customerPaymentPostingConfirmation").Count;
+
+                Click(screen, "btnPost_Click");
+
+                var sent = Received("customerPaymentPostingConfirmation").Skip(before).ToList();
+                Assert.Equal(new[] { "PAY-9002" }, sent.Select(x => (string)x["elmerenPaymentId"]));
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                {
+                    var rows = uow.CustomerPaymentPostingConfirmation.GetList().ToDictionary(x => x.ElmerenPaymentId);
+                    Assert.True(rows["PAY-9002"].IsPosted);
+                    Assert.False(rows["PAY-9001"].IsPosted);
+                }
+                form.Close();
+            }
+        }
+        [Fact]
+        public void SyncNowOnADashboardTileFetchesTheOrdersAndPaymentsOfLocalCustomers()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                AddCompany(uow);
+                uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = "demo-cust-gupta-agencies", Guid = "demo-cust-gupta-agencies", CompanyId = CompanyGuid, CustomerName = "Gupta Agencies", State = "Maharashtra", IsPosted = true });
+            }
+            using (var form = new MainForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                var tile = form.Controls.Find("flpCompanyTiles", true).Single().Controls.OfType<ctrlCompanySyncStatus>().Single();
+
+                Assert.Equal(new[] { "Sync started" }, ProgramFixture.AnsweringMessageBoxes(() => Click(tile, "lblSyncNow_Click")));
+
+                using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                {
+                    Assert.Equal(new[] { "ORD-1002", "ORD-1005" }, uow.CustomerOrder.GetList().Select(x => x.OrderId).OrderBy(x => x));
+                    Assert.Equal(new[] { "PAY-2002" }, uow.CustomerPayment.GetList().Select(x => x.PaymentId));
+                }
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void WorkerPassFetchesOrdersAndPaymentsOfLocalCustomersAndPostsTheUnpostedRowsAndTheDayStatus()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                AddCompany(uow);
+                // The customers a Tally sync would have stored; Mehta and Sons is not one of them.
+                foreach (var (id, name) in new[] { ("demo-cust-sharma-stores", "Sharma Stores"), ("demo-cust-gupta-agencies", "Gupta Agencies") })
+                    uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = id, Guid = id, CompanyId = CompanyGuid, CustomerName = name, State = "Maharashtra" });
+                uow.CustomerOutstanding.Add(new CustomerOutstanding { Id = Guid.NewGuid(), CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", OutstandingAmount = 4500m, Timestamp = DateTime.Now });
+                uow.Items.Add(new Items { Id = Guid.NewGuid(), ItemId = "demo-item-basmati-5kg", Guid = "demo-item-basmati-5kg", CompanyId = CompanyGuid, ItemName = "Basmati Rice 5kg", ItemAliasName = "", UnitOfMeasure = "Nos" });
+                uow.Stock.Add(new Stock { Id = Guid.NewGuid(), CompanyId = CompanyGuid, ItemId = "demo-item-basmati-5kg", Godown = "Main Location", Qty = 40m, Amount = 18000m, Timestamp = DateTime.Now });
+                uow.CustomerPayment.Add(new CustomerPayment { Id = Guid.NewGuid(), PaymentId = "PAY-1900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", Amount = 100m, IsPosted = true, PostingMessage = "Created" });
+                uow.CustomerOrder.Add(new CustomerOrder { Id = Guid.NewGuid(), OrderId = "ORD-0900", ElmerenOrderId = "ORD-0900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", IsPosted = true, PostingMessage = "Created" });
+                uow.SalesInvoice.Add(new SalesInvoice { Id = Guid.NewGuid(), SalesInvoiceId = "demo-invoice-1", SalesInvoiceNo = "1", CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", SalesInvoiceDate = DateTime.Today, OriginalInvoiceDate = DateTime.Today });
+                uow.OrderStatus.Add(new OrderStatus { Id = Guid.NewGuid(), CompanyId = CompanyGuid, OrderId = "ORD-0800", ElmerenOrderId = "ORD-0800" });
+            }
+            var sentBefore = new[] { "customers", "customerOutstanding", "items", "stock", "customerPostedPayment", "customerOrder", "salesInvoice", "postOrderStatus", "tallyStatus" }
+                .ToDictionary(x => x, x => Received(x).Count);
+
+            ImportWorker.RunOnce();
+
+            var sent = sentBefore.ToDictionary(x => x.Key, x => Received(x.Key).Skip(x.Value).ToList());
+            Assert.Equal(new[] { "demo-cust-gupta-agencies", "demo-cust-sharma-stores" }, sent["customers"].Select(x => (string)x["customerId"]).OrderBy(x => x));
+            Assert.Equal(new[] { "demo-cust-sharma-stores" }, sent["customerOutstanding"].Select(x => (string)x["customerId"]));
+            Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["items"].Select(x => (string)x["itemId"]));
+            Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["stock"].Select(x => (string)x["itemId"]));
+            Assert.Equal(new[] { "PAY-1900" }, sent["customerPostedPayment"].Select(x => (string)x["elmerenPaymentId"]));
+            Assert.Equal(new[] { "ORD-0900" }, sent["customerOrder"].Select(x => (string)x["elmerenOrderId"]));
+            Assert.Equal(new[] { "demo-invoice-1" }, sent["salesInvoice"].Select(x => (string)x["salesInvoiceId"]));
+            Assert.Equal(new[] { "ORD-0800" }, sent["postOrderStatus"].Select(x => (string)x["elmerenOrderId"]));
+            // The Tally part stops at the licence check; the day's status posted says so.
+            Assert.Contains(sent["tallyStatus"], x => (string)x["StatusType"] == "Tally License" && (string)x["CompanyName"] == "Demo Traders"
+                && ((string)x["Message"]).StartsWith("Failed. Tally is running in education mode"));
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                Assert.Equal(new[] { "ORD-0900", "ORD-1001", "ORD-1002", "ORD-1004", "ORD-1005" }, uow.CustomerOrder.GetList().Select(x => x.OrderId).OrderBy(x => x));
+                Assert.Equal(new[] { "PAY-1900", "PAY-2001", "PAY-2002" }, uow.CustomerPayment.GetList().Select(x => x.PaymentId).OrderBy(x => x));
+                Assert.All(uow.Customers.GetList(), x => Assert.True(x.IsPosted));
+                Assert.True(uow.CustomerOutstanding.GetList().Single().IsPosted);
+                Assert.True(uow.Items.GetList().Single().IsPosted);
+                Assert.True(uow.Stock.GetList().Single().IsPosted);
+                Assert.True(uow.SalesInvoice.GetList().Single().IsPosted);
+                Assert.True(uow.OrderStatus.GetList().Single().IsPosted);
+                Assert.True(uow.CustomerOrder.GetList().Single(x => x.OrderId == "ORD-0900").IsConfirmed);
+            }
+        }
+    }
+}
