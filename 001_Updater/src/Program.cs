@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Net;
 using System.Net.Security;
@@ -69,7 +70,7 @@ namespace Updater
                 Console.WriteLine("Stopping Elmeren Tally Connector...");
                 _logger.Info($"Updater|{userName}|^");
 
-                foreach (Process process in System.Diagnostics.Process.GetProcessesByName("GarveNex"))
+                foreach (Process process in System.Diagnostics.Process.GetProcesses().Where(IsGarveNex))
                 {
                     process.Kill();
                     process.WaitForExit();
@@ -90,9 +91,9 @@ namespace Updater
                     _logger.Info($"Updater|{userName}|Update type 'ROLLBACK'...^");
                     RestoreOldElmeRenFiles(userName, elmeRenFileNames);
 
-                    if (File.Exists(Application.StartupPath + @"\GarveNex.exe"))
+                    if (File.Exists(Path.Combine(Application.StartupPath, "GarveNex.exe")))
                     {
-                        Process.Start(Application.StartupPath + @"\GarveNex.exe");
+                        Process.Start(Path.Combine(Application.StartupPath, "GarveNex.exe"));
                     }
                 }
             }
@@ -101,14 +102,29 @@ namespace Updater
                 _logger.Fatal(ex);
                 _logger.Fatal("");
 
-                if (File.Exists(Application.StartupPath + @"\GarveNex.exe"))
+                if (File.Exists(Path.Combine(Application.StartupPath, "GarveNex.exe")))
                 {
-                    Process.Start(Application.StartupPath + @"\GarveNex.exe");
+                    Process.Start(Path.Combine(Application.StartupPath, "GarveNex.exe"));
                 }
 
                 Console.WriteLine(ex.Message);
                 Console.WriteLine("Press Enter to continue...");
                 Console.ReadLine();
+            }
+        }
+
+        /// <summary>GarveNex by its process name; under Mono the process is mono's, and its command line names GarveNex.exe.</summary>
+        private static bool IsGarveNex(Process process)
+        {
+            try
+            {
+                var commandLine = "/proc/" + process.Id + "/cmdline";
+                return process.ProcessName == "GarveNex" ||
+                       File.Exists(commandLine) && File.ReadAllText(commandLine).Split('\0').Any(x => Path.GetFileName(x) == "GarveNex.exe");
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
@@ -545,9 +561,9 @@ namespace Updater
             Console.WriteLine($"Please wait for 5 second application is opening...");
             System.Threading.Thread.Sleep(5000);
 
-            if (File.Exists(Application.StartupPath + @"\GarveNex.exe"))
+            if (File.Exists(Path.Combine(Application.StartupPath, "GarveNex.exe")))
             {
-                Process.Start(Application.StartupPath + @"\GarveNex.exe");
+                Process.Start(Path.Combine(Application.StartupPath, "GarveNex.exe"));
             }
             else
             {

@@ -25,7 +25,7 @@ namespace RollbackUpdater
                 // The updater is expected next to this program; the path is built from the startup
                 // folder, so launching from another working directory still finds it.
                 const string exeName = @"ElmeRenTallyConnectorUpdate.exe";
-                var path = Application.StartupPath + "\\" + exeName;
+                var path = System.IO.Path.Combine(Application.StartupPath, exeName);
                 // The quotes keep the two-word value as one argument, so the updater sees four
                 // space-separated arguments in this order.
                 var companyName = "\"Not logged in\"";
