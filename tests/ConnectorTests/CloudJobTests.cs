@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Windows.Forms;
 using DraroTra.API;
 using DraroTra.Common;
@@ -14,6 +13,7 @@ using PriroLio.Models;
 using PriroLio.UnitOfWork;
 using StandIns;
 using Xunit;
+using static ConnectorTests.ProgramFixture;
 
 namespace ConnectorTests
 {
@@ -36,12 +36,6 @@ namespace ConnectorTests
             }
             Assert.True(RestUtility.GetToken(User, Session.BaseUrl + "login", Password, null, true));
         }
-
-        static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-
-        static void Click(object owner, string handler) =>
-            owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { null, null });
 
         /// <summary>The main window, shown, with the screen of a menu link open.</summary>
         static MainForm OpenFromMenu(string link)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DraroTra.Common;
 using DraroTra.Helpers;
@@ -12,18 +11,13 @@ using PriroLio.Models.ViewModels;
 using PriroLio.UnitOfWork;
 using StandIns;
 using Xunit;
+using static ConnectorTests.ProgramFixture;
 
 namespace ConnectorTests
 {
     /// <summary>The Logs and Sync status screens, and sending the logs to the log intake.</summary>
     public class LogsTests
     {
-        static T Field<T>(object screen, string name) =>
-            (T)screen.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
-
-        static void Click(object screen, string handler, object sender = null) =>
-            screen.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, new[] { sender, null });
-
         [Fact]
         public void LogsScreenListsTheNewestHundredErrorsAndShowAllListsEvery()
         {

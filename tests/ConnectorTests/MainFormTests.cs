@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DraroTra.Common;
 using GarveNex;
@@ -27,13 +26,6 @@ namespace ConnectorTests
             }
         }
 
-        static void Click(Form form, string menuHandler)
-        {
-            typeof(MainForm).GetMethod(menuHandler, BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(form, new object[] { null, null });
-            Application.DoEvents();
-        }
-
         [Fact]
         public void EachScreenOfTheMenuOpensAloneUnderTheHeader()
         {
@@ -54,7 +46,8 @@ namespace ConnectorTests
                 Assert.IsType<ctrlDashboard>(form.Controls.OfType<UserControl>().Single());
                 foreach (var (handler, screen) in screens)
                 {
-                    Click(form, handler);
+                    ProgramFixture.Click(form, handler);
+                    Application.DoEvents();
                     Assert.IsType(screen, form.Controls.OfType<UserControl>().Single());
                     Assert.Equal(70, form.Padding.Top);
                 }

@@ -44,6 +44,14 @@ namespace ConnectorTests
             return file;
         }
     
+        /// <summary>Runs a screen's event handler, as its control does on a click.</summary>
+        public static void Click(object owner, string handler, object sender = null) =>
+            owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new[] { sender, null });
+
+        /// <summary>A screen's private control.</summary>
+        public static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
         /// <summary>
         /// Runs action on this thread while every message box it opens is answered with answer; returns their texts.
         /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DraroTra.API;
 using DraroTra.Common;
@@ -56,7 +55,7 @@ namespace ConnectorTests
                 form.Controls.Add(dashboard);
                 form.Show();
                 Application.DoEvents();
-                var status = (Label)typeof(ctrlDashboard).GetField("lblTallyConnectivity", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dashboard);
+                var status = ProgramFixture.Field<Label>(dashboard, "lblTallyConnectivity");
                 Assert.Equal("Connected", status.Text);
 
                 using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
@@ -65,8 +64,7 @@ namespace ConnectorTests
                     port.Value = "9";
                     uow.Settings.Update(port);
                 }
-                typeof(ctrlDashboard).GetMethod("linkLabelRefresh_LinkClicked", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(dashboard, new object[] { null, null });
+                ProgramFixture.Click(dashboard, "linkLabelRefresh_LinkClicked");
                 Assert.Equal("Error", status.Text);
             }
         }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Windows.Forms;
@@ -109,7 +108,7 @@ namespace ConnectorTests
                         form.Controls.Add(dashboard);
                         form.Show();
                         Application.DoEvents();
-                        var panel = (Panel)typeof(ctrlDashboard).GetField("pnlAppUpdateUi", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dashboard);
+                        var panel = ProgramFixture.Field<Panel>(dashboard, "pnlAppUpdateUi");
                         Assert.Equal(shown, panel.Visible);
                     }
                 }
