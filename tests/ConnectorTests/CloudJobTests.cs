@@ -18,6 +18,7 @@ using static ConnectorTests.ProgramFixture;
 namespace ConnectorTests
 {
     /// <summary>The jobs that go through the cloud API, run against its stand-in.</summary>
+    [Collection("Program")]
     public class CloudJobTests
     {
         const string User = "demo@example.com", Password = "demo123";

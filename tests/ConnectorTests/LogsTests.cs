@@ -16,6 +16,7 @@ using static ConnectorTests.ProgramFixture;
 namespace ConnectorTests
 {
     /// <summary>The Logs and Sync status screens, and sending the logs to the log intake.</summary>
+    [Collection("Program")]
     public class LogsTests
     {
         [Fact]

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace ConnectorTests
 {
+    [Collection("Program")]
     public class MainFormTests
     {
         /// <summary>A signed-in first start, so the main form asks for no sign-in.</summary>

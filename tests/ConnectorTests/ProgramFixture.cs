@@ -15,6 +15,34 @@ using Xunit;
 namespace ConnectorTests
 {
     /// <summary>
+    /// The tests make their first starts where the program keeps its database: the folder found there before the run
+    /// is kept aside, and put back after it (none before: none after).
+    /// </summary>
+    public sealed class ProgramDatabase : IDisposable
+    {
+        static readonly string Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GarveNex", "Database");
+        static readonly string KeptAside = Folder + ".before-tests";
+
+        public ProgramDatabase()
+        {
+            if (Directory.Exists(Folder))
+                Directory.Move(Folder, KeptAside);
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Folder))
+                Directory.Delete(Folder, true);
+            if (Directory.Exists(KeptAside))
+                Directory.Move(KeptAside, Folder);
+        }
+    }
+
+    /// <summary>The tests that start the program, with its database.</summary>
+    [CollectionDefinition("Program")]
+    public class ProgramCollection : ICollectionFixture<ProgramDatabase> { }
+
+    /// <summary>
     /// The stand-ins of stubs/ started once in this process, and the program's settings pointed at them the way
     /// GarveNex's App.config does.
     /// </summary>
@@ -53,9 +81,10 @@ namespace ConnectorTests
             (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
         /// <summary>
-        /// Runs action on this thread while every message box it opens is answered with answer; returns their texts.
+        /// Runs action on this thread while every message box it opens is answered with answer, and every other dialog
+        /// shown is handed to dialog; returns the message boxes' texts.
         /// </summary>
-        public static List<string> AnsweringMessageBoxes(Action action, DialogResult answer = DialogResult.OK)
+        public static List<string> AnsweringMessageBoxes(Action action, DialogResult answer = DialogResult.OK, Action<Form> dialog = null)
         {
             var texts = new List<string>();
             var timer = new Timer { Interval = 100 };
@@ -66,6 +95,8 @@ namespace ConnectorTests
                     texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
                     box.DialogResult = answer;
                 }
+                foreach (var other in Application.OpenForms.Cast<Form>().Where(x => x.Modal && x.Visible && x.GetType().Name != "MessageBoxForm").ToList())
+                    dialog?.Invoke(other);
             };
             timer.Start();
             try { action(); }

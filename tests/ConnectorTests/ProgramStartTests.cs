@@ -10,6 +10,7 @@ using Xunit;
 
 namespace ConnectorTests
 {
+    [Collection("Program")]
     public class ProgramStartTests
     {
         [Fact]

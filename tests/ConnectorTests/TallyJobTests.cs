@@ -13,6 +13,7 @@ using Xunit;
 namespace ConnectorTests
 {
     /// <summary>The connector's Tally jobs against the Tally stand-in, which always answers education mode.</summary>
+    [Collection("Program")]
     public class TallyJobTests
     {
         [Fact]

@@ -18,6 +18,7 @@ namespace ConnectorTests
     /// The update check on the dashboard, and the updaters run the way a user runs them: as processes, in a copy of bin/,
     /// against the update stand-in.
     /// </summary>
+    [Collection("Program")]
     public class UpdateTests
     {
         static readonly string RepoBin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "bin"));
