@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using DraroTra.API;
 using DraroTra.Common;
@@ -192,6 +195,47 @@ namespace ConnectorTests
                 Assert.False((bool)workflow["GET_ORDER"]);
                 Assert.False((bool)workflow["POST_STOCK"]);
                 Assert.True((bool)workflow["GET_PAYMENT"]);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void SyncNowOnACompanyCardListsTheStatusRowsOfTheRunAndExportsThemToCsv()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                AddCompany(uow);
+            var csv = Path.Combine(Path.GetTempPath(), "connector-import-log-" + Guid.NewGuid().ToString("N") + ".csv");
+            using (var form = OpenFromMenu("linkCompanies_LinkClicked"))
+            {
+                var card = form.Controls.Find("flpCompanies", true).Single().Controls.OfType<ctrlCompanyList>().Single();
+                ProgramFixture.AnsweringMessageBoxes(() => Click(card, "btnSyncNow_Click"), dialog: x => { if (x is frmCompanySyncDate) Click(x, "btnOk_Click"); });
+
+                // The import-log window runs the sync on its own thread and says when it is done.
+                frmDataImportLog log = null;
+                for (var waited = 0; log == null && waited < 60000; waited += 200)
+                {
+                    Thread.Sleep(200);
+                    log = Application.OpenForms.OfType<frmDataImportLog>().SingleOrDefault(x => Field<Label>(x, "lblStatus").Text == "Sync completed");
+                }
+                Assert.NotNull(log);
+                var rows = Field<DataGridView>(log, "dgvLog").Rows.Cast<DataGridViewRow>()
+                    .Select(x => x.Cells.Cast<DataGridViewCell>().Select(c => c.Value.ToString()).ToArray()).ToList();
+                Assert.Contains(rows, x => x[1] == "Demo Traders" && x[3] == "False" && x[4].StartsWith("Tally is running in education mode"));
+                Assert.Contains(rows, x => x[2] == "Customer Post" && x[3] == "True");
+
+                var messages = ProgramFixture.AnsweringMessageBoxes(() => Click(log, "btnExport_Click"), dialog: x =>
+                {
+                    if (x.GetType().Name != "DialogForm")
+                        return;
+                    var save = (SaveFileDialog)x.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(x);
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(save)).Text = csv;
+                    ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(save)).PerformClick();
+                });
+                Assert.Equal(new[] { "Data exported successfully to - " + csv }, messages);
+                Assert.Equal(new[] { "Time,Company,Process,Success,Message," }.Concat(rows.Select(x => string.Join(",", x.Select(c => c.Replace(",", " "))) + ",")), File.ReadAllLines(csv));
+                log.Invoke((Action)(() => Click(log, "btnClose_Click")));
+                File.Delete(csv);
                 form.Close();
             }
         }
