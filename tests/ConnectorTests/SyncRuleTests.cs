@@ -7,6 +7,7 @@ using Xunit;
 namespace ConnectorTests
 {
     /// <summary>The value rules 003 applies to Tally's XML and to the cloud's dates.</summary>
+    [Collection("Program")]
     public class SyncRuleTests
     {
         /// <summary>An element holding one child KEY with the given text, as Tally exports it.</summary>
@@ -162,6 +163,7 @@ namespace ConnectorTests
         public void ParseDateTimeFallsBackTo2000ForWhatItCannotRead()
         {
             DateTime Parse(string text) => HelperFunctions.ParseDateTime(text, "InvoiceDate", "GetInvoices");
+            ProgramFixture.FirstStart(); // the dates it cannot read go to the error log
 
             Assert.Equal(new DateTime(2024, 3, 15), Parse("2024-03-15"));
             Assert.Equal(new DateTime(2024, 4, 13), Parse("13/04/2024"));
