@@ -149,6 +149,9 @@ namespace ConnectorTests
             Assert.Equal(new DateTime(2024, 4, 3).ToString(), Convert("03/04/2024", false));
             Assert.Equal(new DateTime(2024, 3, 15, 14, 30, 0), Convert("2024-03-15 14:30:00"));
             Assert.Equal(new DateTime(2023, 3, 15), Convert("45000"));
+            Assert.Equal(new DateTime(2024, 4, 3), Convert("03-04-24"));
+            Assert.Equal(new DateTime(2024, 4, 3, 14, 30, 0), Convert("03-04-2024 14:30"));
+            Assert.Equal("2024-04-03 00:00:00", DateTimeConvertHelper.ConvertToDateTime("03/04/2024", false, true));
 
             Assert.Equal(new DateTime(2024, 3, 15, 4, 30, 0), Convert("2024-03-15T10:00:00+05:30"));
             Assert.Equal("2024-03-15 10:00:00", Convert("2024-03-15T10:00:00+05:30", false));
@@ -157,6 +160,7 @@ namespace ConnectorTests
             var never = DateTime.MinValue.ToString().Trim();
             Assert.Equal(never, Convert("not a date"));
             Assert.Equal(never, Convert(""));
+            Assert.Equal(never, Convert("20240315"));
         }
 
         [Fact]
@@ -168,6 +172,7 @@ namespace ConnectorTests
             Assert.Equal(new DateTime(2024, 3, 15), Parse("2024-03-15"));
             Assert.Equal(new DateTime(2024, 4, 13), Parse("13/04/2024"));
             Assert.Equal(new DateTime(2023, 3, 15), Parse("45000"));
+            Assert.Equal(new DateTime(2024, 3, 15), Parse("15-03-24"));
 
             var fallback = new DateTime(2000, 1, 1);
             Assert.Equal(fallback, Parse(""));

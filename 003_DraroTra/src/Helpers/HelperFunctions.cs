@@ -21,7 +21,7 @@ namespace DraroTra.Helpers
 
                 // Fallback list only; the culture-aware TryParse below runs first, so these apply
                 // just to texts it rejects.
-                string[] dates = { "dd-MM-yyyy", "dd-MMM-yyyy", "dd/MM/yyyy", "dd/MM/yy", "dd-MM-YY", "dd-MMM-yy", "MM-dd-yyyy", "MM/dd/yyyy", "MM-dd-yy", "MM/dd/yy" };
+                string[] dates = { "dd-MM-yyyy", "dd-MMM-yyyy", "dd/MM/yyyy", "dd/MM/yy", "dd-MM-yy", "dd-MMM-yy", "MM-dd-yyyy", "MM/dd/yyyy", "MM-dd-yy", "MM/dd/yy" };
 
                 if (string.IsNullOrEmpty(textDateTime))
                 {
