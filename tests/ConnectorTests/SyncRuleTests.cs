@@ -49,6 +49,14 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void CleanInvalidXmlCharsDropsControlCharactersAndKeepsEveryLetter()
+        {
+            const string clean = "Sharma Stores ₹ शर्मा";
+            Assert.Equal(clean, TallyUtil.CleanInvalidXmlChars("Sharma\u0001 Stores ₹ शर्मा"));
+            Assert.Equal(clean, new TallyConnector("127.0.0.1", "9000").CleanInvalidXmlChars("Sharma\u0010 Stores ₹ शर्मा"));
+        }
+
+        [Fact]
         public void ReadQtySplitsTheNumberFromItsUnitAndTheAlternateUnit()
         {
             var plain = TallyUtil.ReadQty(Node(" 12.5 Kgs "), "KEY");

@@ -88,7 +88,7 @@ namespace DraroTra.Tally
             string re = @"&#201[0-1];|&#2012;";
             text = System.Text.RegularExpressions.Regex.Replace(text, re, "", System.Text.RegularExpressions.RegexOptions.Compiled);
 
-            re = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]+";
+            re = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]+";
             return System.Text.RegularExpressions.Regex.Replace(text, re, "", System.Text.RegularExpressions.RegexOptions.Compiled);
         }
 

@@ -405,11 +405,12 @@ namespace DraroTra.Tally
             // From xml spec valid chars:
             // #x9 | #xA | #xD | [#x20-#xD7FF] | [#xE000-#xFFFD] | [#x10000-#x10FFFF]     
             // any Unicode character, excluding the surrogate blocks, FFFE, and FFFF.
-            string re = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
+            // .NET reads \x as two hex digits only: \u, with [#x10000-#x10FFFF] as its UTF-16 surrogates.
+            string re = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
             var r = Regex.Replace(text, re, "", RegexOptions.Compiled);
 
             re = @"(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]";
-            return Regex.Replace(text, re, "", RegexOptions.Compiled);
+            return Regex.Replace(r, re, "", RegexOptions.Compiled);
         }
     }
 }
