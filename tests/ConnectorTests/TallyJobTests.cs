@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DraroTra.API;
 using DraroTra.Common;
+using DraroTra.Tally;
 using GarveNex;
 using GarveNex.Controls;
 using OrchidDALBase;
@@ -44,6 +45,15 @@ namespace ConnectorTests
                 Assert.Equal("Failed. Tally is running in education mode for IP - localhost, PORT - 9000",
                     day.Single(x => x.StatusType == "Tally License").Message);
             }
+        }
+
+        [Fact]
+        public void TallyReadsTheGstNumberRequest()
+        {
+            ProgramFixture.StartStandIns();
+            var reply = new TallyConnector("127.0.0.1", "9000").GetGSTNumber("Demo Traders");
+            Assert.DoesNotContain("Unknown Request", reply);
+            Assert.Contains("Demo Traders", reply);
         }
 
         [Fact]

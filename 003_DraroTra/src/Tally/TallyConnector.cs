@@ -254,7 +254,7 @@ namespace DraroTra.Tally
 
             requestXML = requestXML + @"<FILTERS>MasterAlterID</FILTERS></COLLECTION>";
             requestXML = requestXML + @"<SYSTEM TYPE =""Formulae"" NAME=""MasterAlterID"">$AlterID > " + alterID.ToString();
-            requestXML += string.Format(@"</SYSTEM>< OBJECT NAME =""{0}"" ISMODIFY=""Yes"">", masterType);
+            requestXML += string.Format(@"</SYSTEM><OBJECT NAME =""{0}"" ISMODIFY=""Yes"">", masterType);
 
             requestXML += "<LOCALFORMULA>PrimaryGroupReservedName:$ReservedName:GROUP:$_PRIMARYGROUP</LOCALFORMULA>\r\n";
             requestXML += @"</OBJECT>";
@@ -417,8 +417,8 @@ namespace DraroTra.Tally
         {
             string[] fieldsArray = fields.Split(',');
 
-            var startVoucherDate = new DateTime(2019, 4, 1);
-            var endVoucherDate = new DateTime(2021, 3, 31);
+            var startVoucherDate = new DateTime(2001, 4, 1);
+            var endVoucherDate = new DateTime(2030, 3, 31);
 
             string requestXML = @"<ENVELOPE>" +
                                 @"<HEADER>" +
@@ -461,8 +461,8 @@ namespace DraroTra.Tally
         {
             string[] fieldsArray = fields.Split(',');
 
-            var startVoucherDate = new DateTime(2019, 4, 1);
-            var endVoucherDate = new DateTime(2021, 3, 31);
+            var startVoucherDate = new DateTime(2001, 4, 1);
+            var endVoucherDate = new DateTime(2030, 3, 31);
 
             string requestXML = @"<ENVELOPE>" +
                                 @"<HEADER>" +
@@ -741,9 +741,9 @@ namespace DraroTra.Tally
                                     @"<SYSTEM TYPE = ""Formulae"" NAME = ""CompanyFilter"" >$Name = '" + SecurityElement.Escape(companyName) + @"' </SYSTEM>" +
                                 @"</TDLMESSAGE>" +
                             @"</TDL>" +
-                        @"</ DESC >" +
-                    @"</ BODY >" +
-                @"</ ENVELOPE > ";
+                        @"</DESC>" +
+                    @"</BODY>" +
+                @"</ENVELOPE>";
 
             return XMLRequest(requestXML);
         }
