@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using DraroTra.Helpers;
 using DraroTra.Tally;
+using DraroTra.Utils;
 using Xunit;
 
 namespace ConnectorTests
@@ -186,6 +187,22 @@ namespace ConnectorTests
             Assert.Equal(fallback, Parse(""));
             Assert.Equal(fallback, Parse("not a date"));
             Assert.Equal(fallback, Parse("99999999"));
+        }
+
+        class Row
+        {
+            public string name { get; set; }
+            public decimal? amount { get; set; }
+            public string source { get; set; }
+        }
+
+        [Fact]
+        public void NullTextBecomesEmptyAndOtherNullsStay()
+        {
+            var row = (Row)Helpers.ReplaceNullsWithEmptyString(new Row());
+            Assert.Equal("", row.name);
+            Assert.Null(row.amount);
+            Assert.Equal("tally", row.source);
         }
 
         [Fact]

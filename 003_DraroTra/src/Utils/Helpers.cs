@@ -3,15 +3,15 @@ namespace DraroTra.Utils
     public static class Helpers
     {
         /// <summary>
-        /// Sets every null property to "" by reflection, then forces any property named "source" to
-        /// "tally". Setting "" on a property that is not a string throws. The same object is
-        /// returned.
+        /// Sets every null property that can hold a string to "" by reflection, then forces any
+        /// property named "source" to "tally". Null properties of other types, such as a nullable
+        /// number or date, stay null. The same object is returned.
         /// </summary>
         public static object ReplaceNullsWithEmptyString(object obj)
         {
             foreach (var property in obj.GetType().GetProperties())
             {
-                if (property.GetValue(obj) == null)
+                if (property.GetValue(obj) == null && property.PropertyType.IsAssignableFrom(typeof(string)))
                 {
                     property.SetValue(obj, "");
                 }
