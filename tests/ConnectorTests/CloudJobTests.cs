@@ -314,7 +314,7 @@ namespace ConnectorTests
             {
                 AddCompany(uow);
                 // The customers a Tally sync would have stored; Mehta and Sons is not one of them.
-                foreach (var (id, name) in new[] { ("demo-cust-sharma-stores", "Sharma Stores"), ("demo-cust-gupta-agencies", "Gupta Agencies") })
+                foreach (var (id, name) in new[] { ("demo-cust-sharma-stores", "Sharma Stores"), ("demo-cust-gupta-agencies", "गुप्ता एजेंसीज") })
                     uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = id, Guid = id, CompanyId = CompanyGuid, CustomerName = name, State = "Maharashtra" });
                 uow.CustomerOutstanding.Add(new CustomerOutstanding { Id = Guid.NewGuid(), CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", OutstandingAmount = 4500m, Timestamp = DateTime.Now });
                 uow.Items.Add(new Items { Id = Guid.NewGuid(), ItemId = "demo-item-basmati-5kg", Guid = "demo-item-basmati-5kg", CompanyId = CompanyGuid, ItemName = "Basmati Rice 5kg", ItemAliasName = "", UnitOfMeasure = "Nos" });
@@ -331,6 +331,7 @@ namespace ConnectorTests
 
             var sent = sentBefore.ToDictionary(x => x.Key, x => Received(x.Key).Skip(x.Value).ToList());
             Assert.Equal(new[] { "demo-cust-gupta-agencies", "demo-cust-sharma-stores" }, sent["customers"].Select(x => (string)x["customerId"]).OrderBy(x => x));
+            Assert.Equal(new[] { "Sharma Stores", "गुप्ता एजेंसीज" }, sent["customers"].Select(x => (string)x["customerName"]).OrderBy(x => x, StringComparer.Ordinal));
             Assert.Equal(new[] { "demo-cust-sharma-stores" }, sent["customerOutstanding"].Select(x => (string)x["customerId"]));
             Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["items"].Select(x => (string)x["itemId"]));
             Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["stock"].Select(x => (string)x["itemId"]));

@@ -361,9 +361,9 @@ namespace DraroTra.API
                     httpWebRequest.Headers["device"] = "tally";
                 }
 
-                // ASCII encoding turns any non-ASCII character in the JSON into '?'. The login
-                // path uses UTF-8 instead.
-                byte[] bytes = Encoding.ASCII.GetBytes(strRequestBody);
+                // UTF-8, as on the login path, so that non-ASCII characters in the JSON arrive
+                // as they are.
+                byte[] bytes = Encoding.UTF8.GetBytes(strRequestBody);
                 httpWebRequest.ContentLength = bytes.Length;
 
                 // HttpWebRequest normally refuses a body on GET. A private framework flag is
@@ -483,8 +483,8 @@ namespace DraroTra.API
         }
 
         /// <summary>
-        /// This is the same request as GetResponse, but it sends UTF-8 with a charset and writes no
-        /// ApiCall record. It is used for the login and for log uploads.
+        /// This is the same request as GetResponse, but it names the UTF-8 charset in its content
+        /// type and writes no ApiCall record. It is used for the login and for log uploads.
         /// </summary>
         private static ApiResponse GetResponseForLoginAndLog(string method, object requestBody, string url, bool isToken = false)
         {
