@@ -60,7 +60,7 @@ namespace DraroTra.Common
             aesAlg.Key = Key;
             aesAlg.IV = IV;
 
-            byte[] inputBytes = ASCIIEncoding.ASCII.GetBytes(plainText);
+            byte[] inputBytes = Encoding.UTF8.GetBytes(plainText);
             byte[] encryptedBytes = aesAlg.CreateEncryptor().TransformFinalBlock(inputBytes, 0, inputBytes.Length);
 
             return Convert.ToBase64String(encryptedBytes);
@@ -82,7 +82,7 @@ namespace DraroTra.Common
             aesAlg.IV = IV;
             aesAlg.Mode = CipherMode.CBC;
 
-            string strData = Encoding.ASCII.GetString(aesAlg.CreateDecryptor().TransformFinalBlock(cipherText, 0, cipherText.Length));
+            string strData = Encoding.UTF8.GetString(aesAlg.CreateDecryptor().TransformFinalBlock(cipherText, 0, cipherText.Length));
             return strData;
         }
         public static string EncryptString(this string strToEncrypt, string strKey)
