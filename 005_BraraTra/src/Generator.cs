@@ -306,9 +306,11 @@ namespace BraraTra
                 return;
             }
 
-            // This recursion passes the same listValue again, so its UDFLIST count never changes
-            // and a non-empty UDFLIST never reaches the empty-list branch.
-            ProcessUDF(envelope, specificNode, listValue);
+            // Each nested entry is written inside this UDF's list element.
+            foreach (UDFValue nestedValue in listValue.UDFLIST)
+            {
+                ProcessUDF(envelope, specificNode, nestedValue);
+            }
         }
 
         private static void ProcessFieldValue(PropertyInfo field, object value, XmlNode node)

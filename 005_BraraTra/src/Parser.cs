@@ -325,6 +325,7 @@ namespace BraraTra
                             udfvalue.DATATYPE = node.Attributes["DATATYPE"] != null ? node.Attributes["DATATYPE"].InnerText : null;
                             udfvalue.VALUE = node.ChildNodes[0] != null ? node.ChildNodes[0].InnerText : null;
                         }
+                        nlist.Add(udfvalue);
                     }
                 }
                 else

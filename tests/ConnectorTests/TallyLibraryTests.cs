@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using BeltaTix.Transactions;
+using BeltaTix.UDF;
 using BeltaTix.Utils;
 using BraraTra.TallyUtils;
 using Xunit;
@@ -75,6 +76,25 @@ namespace ConnectorTests
             Assert.Equal("Nos", line.BILLEDQTY.UOM);
             Assert.Equal(10m, line.RATE.Rate.BaseCurrencyAmount);
             Assert.Equal("10-Mar-2026", line.BATCHALLOCATIONSLIST[0].ORDERDUEDATE);
+        }
+
+        [Fact]
+        public void UdfValuesAreWrittenWithTheirNestedEntriesAndReadBack()
+        {
+            var voucher = SalesOrder();
+            var despatch = new UDFValue { UDFNAME = "DespatchDetails", DATATYPE = "Aggregate" };
+            despatch.UDFLIST.Add(new UDFValue { UDFNAME = "DespatchNote", DATATYPE = "String", VALUE = "DN-7" });
+            voucher.UDFLIST.Add(despatch);
+
+            var document = new XmlDocument();
+            document.LoadXml(TallyUtil.GenerateVoucherXml("Demo Traders", voucher, "CREATE"));
+            var note = document.SelectSingleNode("//*[local-name()='DESPATCHDETAILS.LIST']/*[local-name()='DESPATCHNOTE.LIST']/*[local-name()='DESPATCHNOTE']");
+            Assert.Equal("DN-7", note?.InnerText.Trim());
+
+            var parsed = TallyUtil.ParseVoucherXml("<VOUCHER><VOUCHERNUMBER>ORD-2</VOUCHERNUMBER><UDF DESC=\"Remarks\" DATATYPE=\"String\">Deliver by noon</UDF></VOUCHER>");
+            var remarks = Assert.Single(parsed.UDFLIST);
+            Assert.Equal("Remarks", remarks.UDFNAME);
+            Assert.Equal("Deliver by noon", remarks.VALUE);
         }
     }
 }
