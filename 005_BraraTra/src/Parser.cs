@@ -253,6 +253,9 @@ namespace BraraTra
                 amount.Rate = decimal.Parse(StrCurrencyRate);
             }
             amount.ForeignCurrencyAmount = decimal.Parse(FCAmount);
+            // The loops above skip the minus signs, so a negative amount gets its sign back here.
+            if (BaseString.Contains("-")) amount.ForeignCurrencyAmount = -amount.ForeignCurrencyAmount;
+            if (CurrencyAmountInString.Contains("-")) amount.BaseCurrencyAmount = -amount.BaseCurrencyAmount;
 
             return amount;
         }

@@ -96,5 +96,18 @@ namespace ConnectorTests
             Assert.Equal("Remarks", remarks.UDFNAME);
             Assert.Equal("Deliver by noon", remarks.VALUE);
         }
+
+        [Fact]
+        public void NegativeForeignCurrencyAmountKeepsItsSign()
+        {
+            var parsed = TallyUtil.ParseVoucherXml("<VOUCHER><LEDGERENTRIES.LIST><LEDGERNAME>Acme Stores</LEDGERNAME>" +
+                "<AMOUNT>-USD 100.00 @ INR 83.00/USD = -INR 8300.00</AMOUNT></LEDGERENTRIES.LIST></VOUCHER>");
+
+            var amount = parsed.LEDGERENTRIESLIST[0].AMOUNT;
+            Assert.Equal("USD", amount.ForeignCurrency);
+            Assert.Equal(-100m, amount.ForeignCurrencyAmount);
+            Assert.Equal(-8300m, amount.BaseCurrencyAmount);
+            Assert.Equal(83m, amount.Rate);
+        }
     }
 }
