@@ -65,9 +65,9 @@ namespace BraraTra
             masters = masters.CleanInvalidXmlChars();
             XmlReader reader = XmlReader.Create(new StringReader(masters));
             reader.MoveToContent();
-            // ReadOuterXml already moves the reader past the element, and Read then advances once
-            // more, so a TALLYMESSAGE directly adjacent to the previous one can be skipped.
-            while (reader.Read())
+            // ReadOuterXml already moves the reader past the element, so Read is skipped when that
+            // lands on a TALLYMESSAGE directly adjacent to the previous one.
+            while ((reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE") || reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE")
                 {
@@ -175,7 +175,7 @@ namespace BraraTra
             XmlReader reader = XmlReader.Create(new StringReader(masters));
             reader.MoveToContent();
             
-            while (reader.Read())
+            while ((reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE") || reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE")
                 {
@@ -280,7 +280,7 @@ namespace BraraTra
             XmlReader reader = XmlReader.Create(new StringReader(masters));
             reader.MoveToContent();
 
-            while (reader.Read())
+            while ((reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE") || reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE")
                 {

@@ -35,7 +35,7 @@ namespace BraraTra
                 messagesXML = ReplaceHexadecimalSymbols(messagesXML);
                 XmlReader reader = XmlReader.Create(new StringReader(messagesXML));
                 reader.MoveToContent();
-                while (reader.Read())
+                while ((reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE") || reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element &&
                         reader.Name == "TALLYMESSAGE")
@@ -95,7 +95,7 @@ namespace BraraTra
                 messagesXML = ReplaceHexadecimalSymbols(messagesXML);
                 XmlReader reader = XmlReader.Create(new StringReader(messagesXML));
                 reader.MoveToContent();
-                while (reader.Read())
+                while ((reader.NodeType == XmlNodeType.Element && reader.Name == "TALLYMESSAGE") || reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Element &&
                         reader.Name == "TALLYMESSAGE")
@@ -170,7 +170,7 @@ namespace BraraTra
 
         internal static string ReplaceHexadecimalSymbols(string txt)
         {
-            string r = "[\x00-\x08\x0B\x0C\x0E-\x1F\x26]";
+            string r = "[\x00-\x08\x0B\x0C\x0E-\x1F]|&#4;";
             return Regex.Replace(txt, r, "", RegexOptions.Compiled);
         }
     }
