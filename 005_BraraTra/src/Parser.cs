@@ -483,7 +483,7 @@ namespace BraraTra
           
             var cleanString = Regex.Replace(text, invalidRegStr, "", RegexOptions.Compiled);
 
-            cleanString = text.Replace(@"&#4;", "");
+            cleanString = cleanString.Replace(@"&#4;", "");
 
             var BadStrings = new string[] {  
                             "&amp;"
@@ -496,7 +496,10 @@ namespace BraraTra
 
             foreach (var badString in BadStrings)
             {
-                cleanString = cleanString.Replace(invalidRegStr, "");
+                // The entities stay: the XML reader decodes them, and removing "&amp;" or "&apos;"
+                // would change names such as "Profit &amp; Loss A/c".
+                if (!badString.StartsWith("&"))
+                    cleanString = cleanString.Replace(badString, "");
             }
 
             invalidRegStr = @"";
