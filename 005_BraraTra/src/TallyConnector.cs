@@ -105,7 +105,7 @@ namespace BraraTra
             {
                 for (int i = 0; i < elements.Count; i++)
                 {
-                    companies[i + 1] = elements[i].InnerText; ;
+                    companies[i] = elements[i].InnerText; ;
                 }
             }
 
