@@ -51,7 +51,7 @@ namespace OrchidDALBase
 
         private void DisconnectDB()
         {
-            if (_dbConnection.State == ConnectionState.Open)
+            if (_dbConnection?.State == ConnectionState.Open)
             {
                 _dbConnection.Close();
             }
@@ -109,12 +109,16 @@ namespace OrchidDALBase
                 _dbDataAdapter.SelectCommand = _dbCommand;
                 _dbCommand.CommandType = System.Data.CommandType.Text;
                 _dbDataAdapter.Fill(dt);
-                DisconnectDB();
             }
             catch (Exception e)
             {
                 _logger.Fatal(e);
                 _logger.Fatal(query);
+                throw;
+            }
+            finally
+            {
+                DisconnectDB();
             }
 
             return dt;

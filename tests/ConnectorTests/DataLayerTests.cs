@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
 using System.Linq;
+using System.Reflection;
 using OrchidDALBase;
 using PriroLio.Models;
 using PriroLio.UnitOfWork;
@@ -111,7 +114,7 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void DataDbReturnsAQueryAsATable()
+        public void DataDbReturnsAQueryAsATableAndAFailingQueryThrowsAndClosesItsConnection()
         {
             var connectionString = TestDatabase.Create();
             using (var uow = new UnitOfWork(connectionString, ConnectionType.SQLite))
@@ -121,6 +124,11 @@ namespace ConnectorTests
 
             Assert.Equal(1, table.Rows.Count);
             Assert.Equal("localhost", table.Rows[0]["Value"]);
+
+            var db = new DataDB(ConnectionType.SQLite, connectionString, 30);
+            Assert.ThrowsAny<Exception>(() => db.ReturnDataTable("SELECT Key FROM NoSuchTable"));
+            var connection = (DbConnection)typeof(DataDB).GetField("_dbConnection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(db);
+            Assert.Equal(ConnectionState.Closed, connection.State);
         }
 
         [Fact]
