@@ -89,14 +89,20 @@ namespace OrchidDALBase
         public DataTable ReturnDataTable(string query,string dbName)
         {
             ConnectDB();
-            _dbCommand.CommandText = "Use [" + dbName.Trim().Replace("]", "]]") + "]";
-            _dbCommand.ExecuteNonQuery();
-            var dt = new DataTable();
-            _dbCommand.CommandText = query;
-            _dbDataAdapter.SelectCommand = _dbCommand;
-            _dbDataAdapter.Fill(dt);
-            DisconnectDB();
-            return dt;
+            try
+            {
+                _dbCommand.CommandText = "Use [" + dbName.Trim().Replace("]", "]]") + "]";
+                _dbCommand.ExecuteNonQuery();
+                var dt = new DataTable();
+                _dbCommand.CommandText = query;
+                _dbDataAdapter.SelectCommand = _dbCommand;
+                _dbDataAdapter.Fill(dt);
+                return dt;
+            }
+            finally
+            {
+                DisconnectDB();
+            }
         }
 
         public DataTable ReturnDataTable(string query)
