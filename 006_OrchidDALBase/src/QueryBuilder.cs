@@ -125,7 +125,7 @@ namespace OrchidDALBase
                                 .ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture));
                             break;
                         case "System.Decimal":
-                            statement += string.Format("{0} = {1},", name.Key, name.Value);
+                            statement += string.Format("{0} = {1},", name.Key, ((decimal) name.Value).ToString(CultureInfo.InvariantCulture));
                             break;
                         case "System.Byte[]":
                             statement += string.Format("{0} = X'{1}',", name.Key,
@@ -146,7 +146,8 @@ namespace OrchidDALBase
                             break;
                     }
 
-                statement = statement.TrimEnd(',') + " AND ";
+                if (name.Key != null && name.Value != null)
+                    statement = statement.TrimEnd(',') + " AND ";
             }
 
             return statement;
@@ -174,7 +175,7 @@ namespace OrchidDALBase
                                 .ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture));
                             break;
                         case "System.Decimal":
-                            statement += string.Format("{0} = {1},", name.Key, name.Value);
+                            statement += string.Format("{0} = {1},", name.Key, ((decimal) name.Value).ToString(CultureInfo.InvariantCulture));
                             break;
                         case "System.Byte[]":
                             statement += string.Format("{0} = 0x{1},", name.Key,
@@ -195,7 +196,8 @@ namespace OrchidDALBase
                             break;
                     }
 
-                statement = statement.TrimEnd(',') + " AND ";
+                if (name.Key != null && name.Value != null)
+                    statement = statement.TrimEnd(',') + " AND ";
             }
 
             return statement;
@@ -254,7 +256,7 @@ namespace OrchidDALBase
                                 .ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture));
                             break;
                         case "System.Decimal":
-                            values += string.Format("{0},", actualValue);
+                            values += string.Format("{0},", ((decimal) actualValue).ToString(CultureInfo.InvariantCulture));
                             break;
                         case "System.Byte[]":
                             values += string.Format("X'{0}',", ConvertByteArrayToString((byte[]) actualValue));
@@ -310,7 +312,7 @@ namespace OrchidDALBase
                                 .ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture));
                             break;
                         case "System.Decimal":
-                            values += string.Format("{0},", actualValue);
+                            values += string.Format("{0},", ((decimal) actualValue).ToString(CultureInfo.InvariantCulture));
                             break;
                         case "System.Byte[]":
                             values += string.Format("0x{0},", ConvertByteArrayToString((byte[])actualValue));
@@ -363,7 +365,7 @@ namespace OrchidDALBase
                                 .ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture));
                             break;
                         case "System.Decimal":
-                            statement += string.Format("{0} = {1},", n.Name, actualValue);
+                            statement += string.Format("{0} = {1},", n.Name, ((decimal) actualValue).ToString(CultureInfo.InvariantCulture));
                             break;
                         case "System.Byte[]":
                             statement += string.Format("{0} = X'{1}',", n.Name,
@@ -408,7 +410,7 @@ namespace OrchidDALBase
                                 .ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture));
                             break;
                         case "System.Decimal":
-                            statement += string.Format("{0} = {1},", n.Name, actualValue);
+                            statement += string.Format("{0} = {1},", n.Name, ((decimal) actualValue).ToString(CultureInfo.InvariantCulture));
                             break;
                         case "System.Byte[]":
                             statement += string.Format("{0} = 0x{1},", n.Name,

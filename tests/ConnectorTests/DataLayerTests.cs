@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using OrchidDALBase;
@@ -73,6 +74,37 @@ namespace ConnectorTests
                     repository.Delete(row.Id);
                     Assert.Null(repository.GetById(row.Id));
                 }
+            }
+        }
+
+        [Fact]
+        public void DecimalsUnderACommaCultureAndFiltersWithANullValueMakeValidSql()
+        {
+            var connectionString = TestDatabase.Create();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var customer = new Customers { Id = Guid.NewGuid(), CustomerName = "Sharma Stores", CreditLimit = 1500.5m };
+                using (var uow = new UnitOfWork(connectionString, ConnectionType.SQLite))
+                {
+                    uow.Customers.Add(customer);
+                    uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerName = "Metro Suppliers", CreditLimit = 20m });
+                    Assert.Equal(1500.5m, uow.Customers.GetById(customer.Id).CreditLimit);
+
+                    customer.CreditLimit = 2500.75m;
+                    uow.Customers.Update(customer);
+                    Assert.Equal(2500.75m, uow.Customers.GetById(customer.Id).CreditLimit);
+                }
+
+                var filter = new Dictionary<string, object> { { "CreditLimit", 2500.75m }, { "State", null }, { "CustomerName", "Sharma Stores" } };
+                Assert.Equal(customer.Id, Assert.Single(new Repository<Customers>(connectionString).GetList(filter)).Id);
+                Assert.Equal(new QueryBuilder<Customers>(ConnectionType.SQLite).SelectAllFiltered(filter),
+                    new QueryBuilder<Customers>(ConnectionType.SQLServer).SelectAllFiltered(filter));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
