@@ -99,7 +99,7 @@ namespace OrchidDALBase
             string statement = "";
             statement = _dbType == ConnectionType.SQLite ? MapSqliteSelect(columnValuePair, statement) : MapSqlServerSelect(columnValuePair, statement);
 
-            statement = statement.Remove(statement.Length - 5); //remove last ' AND '
+            statement = statement.Length == 0 ? "1 = 1" : statement.Remove(statement.Length - 5); //remove last ' AND '; no filter matches every row
             return statement;
         }
 
