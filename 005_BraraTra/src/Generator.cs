@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Reflection;
 using System.Collections;
+using System.Globalization;
 using BeltaTix.UDF;
 using BeltaTix.Mapping;
 using BeltaTix.Transactions;
@@ -318,9 +319,9 @@ namespace BraraTra
             // Property types not handled by any branch below leave the element empty.
             if (field.PropertyType == typeof(string) || field.PropertyType == typeof(int) || field.PropertyType == typeof(decimal))
             {
-                // Numbers use the current culture's ToString, so the decimal separator follows the
-                // machine's settings.
-                node.InnerText = value.ToString();
+                // Numbers are written with the invariant culture, so the decimal separator is a point
+                // whatever the machine's settings.
+                node.InnerText = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
             else if (field.PropertyType == typeof(DateTime))
             {
@@ -349,11 +350,11 @@ namespace BraraTra
                 TallyQuantity tallyQuantity = (TallyQuantity)value;
                 // Quantity is written as "quantity unit", for example "10 Nos"; an alternate
                 // quantity is appended as " = 2 Nos" using the same UOM.
-                string tallyQuantityText = string.Format("{0} {1}", tallyQuantity.Quantity, tallyQuantity.UOM);
+                string tallyQuantityText = string.Format(CultureInfo.InvariantCulture, "{0} {1}", tallyQuantity.Quantity, tallyQuantity.UOM);
 
                 if (tallyQuantity.AlternateQuantity != 0)
                 {
-                    tallyQuantityText += string.Format(" = {0} {1}", tallyQuantity.AlternateQuantity, tallyQuantity.UOM);
+                    tallyQuantityText += string.Format(CultureInfo.InvariantCulture, " = {0} {1}", tallyQuantity.AlternateQuantity, tallyQuantity.UOM);
                 }
 
                 node.InnerText = tallyQuantityText;
@@ -382,11 +383,11 @@ namespace BraraTra
 
             if (tallyAmount.ForeignCurrencyAmount != 0)
             {
-                innerText = string.Format("{0} {1} = {2}", tallyAmount.ForeignCurrency, tallyAmount.ForeignCurrencyAmount, tallyAmount.BaseCurrencyAmount);
+                innerText = string.Format(CultureInfo.InvariantCulture, "{0} {1} = {2}", tallyAmount.ForeignCurrency, tallyAmount.ForeignCurrencyAmount, tallyAmount.BaseCurrencyAmount);
             }
             else if (tallyAmount.BaseCurrencyAmount != 0)
             {
-                innerText = tallyAmount.BaseCurrencyAmount.ToString();
+                innerText = tallyAmount.BaseCurrencyAmount.ToString(CultureInfo.InvariantCulture);
             }
             return innerText;
         }

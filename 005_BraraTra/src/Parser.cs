@@ -5,6 +5,7 @@ using System.Reflection;
 using BeltaTix;
 using System.Xml;
 using System.Collections;
+using System.Globalization;
 using BeltaTix.UDF;
 using System.Text.RegularExpressions;
 using BeltaTix.Mapping;
@@ -57,7 +58,7 @@ namespace BraraTra
             {
                 try
                 {
-                    field.SetValue(obj, decimal.Parse(value), null);
+                    field.SetValue(obj, decimal.Parse(value, CultureInfo.InvariantCulture), null);
                 }
                 catch
                 {
@@ -103,7 +104,7 @@ namespace BraraTra
                     else
                     {
                         Utils.TallyAmount amount = new Utils.TallyAmount();
-                        amount.BaseCurrencyAmount = decimal.Parse(value);
+                        amount.BaseCurrencyAmount = decimal.Parse(value, CultureInfo.InvariantCulture);
                         field.SetValue(obj, amount, null);
                     }
                 }
@@ -131,7 +132,7 @@ namespace BraraTra
                     else
                     {
                         amount = new Utils.TallyAmount();
-                        amount.BaseCurrencyAmount = decimal.Parse(ValueInString);
+                        amount.BaseCurrencyAmount = decimal.Parse(ValueInString, CultureInfo.InvariantCulture);
                     }
 
                     var rate = new Utils.TallyRate();
@@ -167,13 +168,13 @@ namespace BraraTra
 
                         Utils.TallyQuantity quantity = new Utils.TallyQuantity();
                         quantity.UOM = UOM;
-                        quantity.Quantity = decimal.Parse(val);
+                        quantity.Quantity = decimal.Parse(val, CultureInfo.InvariantCulture);
 
                         val = strAltQuantity.Split(' ')[0];
                         UOM = strAltQuantity.Split(' ')[1];
 
                         quantity.AlternateUOM = UOM;
-                        quantity.AlternateQuantity = decimal.Parse(val);
+                        quantity.AlternateQuantity = decimal.Parse(val, CultureInfo.InvariantCulture);
 
                         field.SetValue(obj, quantity, null);
 
@@ -187,7 +188,7 @@ namespace BraraTra
 
                         Utils.TallyQuantity quantity = new Utils.TallyQuantity();
                         quantity.UOM = UOM;
-                        quantity.Quantity = decimal.Parse(val);
+                        quantity.Quantity = decimal.Parse(val, CultureInfo.InvariantCulture);
 
                         field.SetValue(obj, quantity, null);
                     }
@@ -247,12 +248,12 @@ namespace BraraTra
 
             var amount = new Utils.TallyAmount();
             amount.ForeignCurrency = FCName;
-            amount.BaseCurrencyAmount = decimal.Parse(StrCurrencyAmount);
+            amount.BaseCurrencyAmount = decimal.Parse(StrCurrencyAmount, CultureInfo.InvariantCulture);
             if (!string.IsNullOrEmpty(StrCurrencyRate))
             {
-                amount.Rate = decimal.Parse(StrCurrencyRate);
+                amount.Rate = decimal.Parse(StrCurrencyRate, CultureInfo.InvariantCulture);
             }
-            amount.ForeignCurrencyAmount = decimal.Parse(FCAmount);
+            amount.ForeignCurrencyAmount = decimal.Parse(FCAmount, CultureInfo.InvariantCulture);
             // The loops above skip the minus signs, so a negative amount gets its sign back here.
             if (BaseString.Contains("-")) amount.ForeignCurrencyAmount = -amount.ForeignCurrencyAmount;
             if (CurrencyAmountInString.Contains("-")) amount.BaseCurrencyAmount = -amount.BaseCurrencyAmount;
@@ -386,10 +387,10 @@ namespace BraraTra
                         DSPDISPNAME = rdr.ReadString();
 
                     if (rdr.Name == "DSPCLDRAMTA")
-                        decimal.TryParse(rdr.ReadString(), out DSPCLDRAMTA);
+                        decimal.TryParse(rdr.ReadString(), NumberStyles.Number, CultureInfo.InvariantCulture, out DSPCLDRAMTA);
 
                     if (rdr.Name == "DSPCLCRAMTA")
-                        decimal.TryParse(rdr.ReadString(), out DSPCLCRAMTA);                    
+                        decimal.TryParse(rdr.ReadString(), NumberStyles.Number, CultureInfo.InvariantCulture, out DSPCLCRAMTA);                    
 
                     if (DSPCLDRAMTA != 0 || DSPCLCRAMTA != 0)
                     {
@@ -448,7 +449,7 @@ namespace BraraTra
                         COSTCENTRE2 = rdr.ReadString();
 
                     if (rdr.Name == "AMOUNT")
-                        decimal.TryParse(rdr.ReadString(), out AMOUNT);
+                        decimal.TryParse(rdr.ReadString(), NumberStyles.Number, CultureInfo.InvariantCulture, out AMOUNT);
 
                     if (AMOUNT != 0 && LEDGERNAME != null)
                     {

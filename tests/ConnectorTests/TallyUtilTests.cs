@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Xml;
 using BeltaTix.Masters;
 using BeltaTix.Transactions;
 using BeltaTix.Utils;
@@ -60,6 +62,30 @@ namespace ConnectorTests
             var north = TallyUtil.GetCostAllocatorBalance(Company, "Sales", "Primary Cost Category", "North Zone", "", "",
                 new DateTime(2024, 4, 1), new DateTime(2025, 3, 31));
             Assert.Equal(3900m, north);
+        }
+
+        [Fact]
+        public void AmountsAreReadAndWrittenWithAPointUnderACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var trial = TallyUtil.GetTrialBalance(Company, new DateTime(2024, 4, 1), new DateTime(2025, 3, 31));
+                Assert.Contains(trial, t => t.LEDGER == "Owner's Capital" && t.CREDIT == 100000m);
+
+                var receipt = Receipt("Sharma Stores");
+                receipt.LEDGERENTRIESLIST[0].AMOUNT.BaseCurrencyAmount = 1000.5m;
+                var document = new XmlDocument();
+                document.LoadXml(TallyUtil.GenerateVoucherXml(Company, receipt, "Create"));
+                var voucher = document.SelectSingleNode("//VOUCHER");
+                Assert.Equal("1000.5", voucher.SelectSingleNode("LEDGERENTRIES.LIST/AMOUNT").InnerText.Trim());
+                Assert.Equal(1000.5m, TallyUtil.ParseVoucherXml(voucher.OuterXml).LEDGERENTRIESLIST[0].AMOUNT.BaseCurrencyAmount);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
