@@ -51,7 +51,7 @@ namespace OrchidDALBase
 
         private void DisconnectDB()
         {
-            if (_dbConnection.State == ConnectionState.Open)
+            if (_dbConnection?.State == ConnectionState.Open)
             {
                 _dbConnection.Close();
             }
@@ -89,14 +89,20 @@ namespace OrchidDALBase
         public DataTable ReturnDataTable(string query,string dbName)
         {
             ConnectDB();
-            _dbCommand.CommandText = "Use [" + dbName.Trim().Replace("]", "]]") + "]";
-            _dbCommand.ExecuteNonQuery();
-            var dt = new DataTable();
-            _dbCommand.CommandText = query;
-            _dbDataAdapter.SelectCommand = _dbCommand;
-            _dbDataAdapter.Fill(dt);
-            DisconnectDB();
-            return dt;
+            try
+            {
+                _dbCommand.CommandText = "Use [" + dbName.Trim().Replace("]", "]]") + "]";
+                _dbCommand.ExecuteNonQuery();
+                var dt = new DataTable();
+                _dbCommand.CommandText = query;
+                _dbDataAdapter.SelectCommand = _dbCommand;
+                _dbDataAdapter.Fill(dt);
+                return dt;
+            }
+            finally
+            {
+                DisconnectDB();
+            }
         }
 
         public DataTable ReturnDataTable(string query)
@@ -109,12 +115,16 @@ namespace OrchidDALBase
                 _dbDataAdapter.SelectCommand = _dbCommand;
                 _dbCommand.CommandType = System.Data.CommandType.Text;
                 _dbDataAdapter.Fill(dt);
-                DisconnectDB();
             }
             catch (Exception e)
             {
                 _logger.Fatal(e);
                 _logger.Fatal(query);
+                throw;
+            }
+            finally
+            {
+                DisconnectDB();
             }
 
             return dt;

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using OrchidDALBase;
 using PriroLio.Models;
 using PriroLio.UnitOfWork;
@@ -74,6 +78,37 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void DecimalsUnderACommaCultureAndFiltersWithANullValueMakeValidSql()
+        {
+            var connectionString = TestDatabase.Create();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var customer = new Customers { Id = Guid.NewGuid(), CustomerName = "Sharma Stores", CreditLimit = 1500.5m };
+                using (var uow = new UnitOfWork(connectionString, ConnectionType.SQLite))
+                {
+                    uow.Customers.Add(customer);
+                    uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerName = "Metro Suppliers", CreditLimit = 20m });
+                    Assert.Equal(1500.5m, uow.Customers.GetById(customer.Id).CreditLimit);
+
+                    customer.CreditLimit = 2500.75m;
+                    uow.Customers.Update(customer);
+                    Assert.Equal(2500.75m, uow.Customers.GetById(customer.Id).CreditLimit);
+                }
+
+                var filter = new Dictionary<string, object> { { "CreditLimit", 2500.75m }, { "State", null }, { "CustomerName", "Sharma Stores" } };
+                Assert.Equal(customer.Id, Assert.Single(new Repository<Customers>(connectionString).GetList(filter)).Id);
+                Assert.Equal(new QueryBuilder<Customers>(ConnectionType.SQLite).SelectAllFiltered(filter),
+                    new QueryBuilder<Customers>(ConnectionType.SQLServer).SelectAllFiltered(filter));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void PaymentConfirmationViewListsOnlyUnpostedRowsOfKnownCompanies()
         {
             using (var uow = new UnitOfWork(TestDatabase.Create(), ConnectionType.SQLite))
@@ -111,7 +146,7 @@ namespace ConnectorTests
         }
 
         [Fact]
-        public void DataDbReturnsAQueryAsATable()
+        public void DataDbReturnsAQueryAsATableAndAFailingQueryThrowsAndClosesItsConnection()
         {
             var connectionString = TestDatabase.Create();
             using (var uow = new UnitOfWork(connectionString, ConnectionType.SQLite))
@@ -121,6 +156,11 @@ namespace ConnectorTests
 
             Assert.Equal(1, table.Rows.Count);
             Assert.Equal("localhost", table.Rows[0]["Value"]);
+
+            var db = new DataDB(ConnectionType.SQLite, connectionString, 30);
+            Assert.ThrowsAny<Exception>(() => db.ReturnDataTable("SELECT Key FROM NoSuchTable"));
+            var connection = (DbConnection)typeof(DataDB).GetField("_dbConnection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(db);
+            Assert.Equal(ConnectionState.Closed, connection.State);
         }
 
         [Fact]
