@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DraroTra.API;
 using DraroTra.Common;
+using DraroTra.Helpers;
 using GarveNex;
 using GarveNex.Controls;
 using GarveNex.Forms;
@@ -241,6 +243,30 @@ namespace ConnectorTests
         }
 
         [Fact]
+        public void ManualSyncWithRepostPostsTheUnpostedOrdersOfThatCompanyOnly()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                uow.Company.Add(new Company { Id = Guid.NewGuid(), CompanyName = "Demo Traders", Guid = CompanyGuid, IsActive = true, CustomerOrder = true });
+                uow.Company.Add(new Company { Id = Guid.NewGuid(), CompanyName = "Other Traders", Guid = "other-traders-guid", IsActive = true });
+                foreach (var (orderId, tallyCompanyId) in new[] { ("ORD-0901", CompanyGuid), ("ORD-0902", "other-traders-guid") })
+                    uow.CustomerOrder.Add(new CustomerOrder { Id = Guid.NewGuid(), OrderId = orderId, ElmerenOrderId = orderId, TallyCompanyId = tallyCompanyId, CustomerName = "Sharma Stores", OrderDate = DateTime.Today, ImportedOn = DateTime.Now });
+            }
+            Company company;
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+                company = uow.Company.GetList().Single(x => x.Guid == CompanyGuid);
+            var sync = new SyncTallyData();
+            var events = new List<ManualSyncStatusEventArg>();
+            sync.StatusUpdated += (sender, e) => events.Add(e);
+
+            sync.ManualSyncData(company, DateTime.Today, DateTime.Today, false, true);
+
+            // Each order posted stops at the licence check, which names the company the order belongs to.
+            Assert.Equal(new[] { "Demo Traders" }, events.Where(x => x.ProcessName == "Tally License Check").Select(x => x.CompanyName));
+        }
+
+        [Fact]
         public void PaymentConfirmationListsTheUnpostedRowsAndPostsTheSelectedOnes()
         {
             SignedIn();
@@ -323,6 +349,8 @@ namespace ConnectorTests
                 uow.CustomerOrder.Add(new CustomerOrder { Id = Guid.NewGuid(), OrderId = "ORD-0900", ElmerenOrderId = "ORD-0900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", IsPosted = true, PostingMessage = "Created" });
                 uow.SalesInvoice.Add(new SalesInvoice { Id = Guid.NewGuid(), SalesInvoiceId = "demo-invoice-1", SalesInvoiceNo = "1", CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", SalesInvoiceDate = DateTime.Today, OriginalInvoiceDate = DateTime.Today });
                 uow.OrderStatus.Add(new OrderStatus { Id = Guid.NewGuid(), CompanyId = CompanyGuid, OrderId = "ORD-0800", ElmerenOrderId = "ORD-0800" });
+                // A second company with its order and payment modules off.
+                uow.Company.Add(new Company { Id = Guid.NewGuid(), CompanyName = "Other Traders", Guid = "other-traders-guid", IsActive = true });
             }
             var sentBefore = new[] { "customers", "customerOutstanding", "items", "stock", "customerPostedPayment", "customerOrder", "salesInvoice", "postOrderStatus", "tallyStatus" }
                 .ToDictionary(x => x, x => Received(x).Count);
@@ -352,6 +380,13 @@ namespace ConnectorTests
                 Assert.True(uow.SalesInvoice.GetList().Single().IsPosted);
                 Assert.True(uow.OrderStatus.GetList().Single().IsPosted);
                 Assert.True(uow.CustomerOrder.GetList().Single(x => x.OrderId == "ORD-0900").IsConfirmed);
+                // Each company's order and payment fetch is recorded in its own day rows.
+                var day = uow.DayStatus.GetList().Where(x => x.TimeStamp.Date == DateTime.Today).ToList();
+                foreach (var type in new[] { "Customer Order Sync From ElmeRen", "Customer Payment Sync From ElmeRen" })
+                {
+                    Assert.StartsWith("Success.", day.Single(x => x.CompanyId == CompanyGuid && x.StatusType == type).Message);
+                    Assert.Equal("Process is not configured.", day.Single(x => x.CompanyId == "other-traders-guid" && x.StatusType == type).Message);
+                }
             }
         }
     }

@@ -327,11 +327,10 @@ namespace DraroTra.Helpers
                         IEnumerable<Company> companies = uow.Company.GetList().Where(x => x.IsActive);
                         foreach (var company in companies)
                         {
-                            // Unlike the first phase, this query is not filtered by company. The
-                            // first matching row of the status type across companies receives the
-                            // message.
+                            // As in the first phase, only today's unposted rows of this company
+                            // receive the message.
                             var dayStatuses = uow.DayStatus.GetList().Where(x => x.IsPostedToElmeRen == false &&
-                            x.IsPostedToNewRelic == false && x.TimeStamp.Date == DateTime.Now.Date);
+                            x.IsPostedToNewRelic == false && x.TimeStamp.Date == DateTime.Now.Date && x.CompanyId == company.Guid);
                             try
                             {
                                 if (company.CustomerOrder)
@@ -538,11 +537,11 @@ namespace DraroTra.Helpers
 
                         if (isRepostSalesOrders)
                         {
-                            // A repost ignores the retry cap and the company filter. It takes
-                            // every unposted order whose date falls within the range, with both
-                            // ends inclusive and compared by date only.
+                            // A repost ignores the retry cap. It takes every unposted order of
+                            // this company whose date falls within the range, with both ends
+                            // inclusive and compared by date only.
                             customerOrdersToRepost = uow.CustomerOrder.GetList().Where(x => x.IsPosted == false &&
-                        x.OrderDate.Date >= syncStartDate.Date && x.OrderDate.Date <= syncEndDate.Date).ToList();
+                        x.OrderDate.Date >= syncStartDate.Date && x.OrderDate.Date <= syncEndDate.Date && x.TallyCompanyId == company.Guid).ToList();
                         }
                         else
                         {
