@@ -295,20 +295,20 @@ namespace DraroTra.Import
                         int masterId = TallyUtil.ReadInt(node, "MASTERID");
                         string itemId = TallyUtil.ReadString(node, "GUID");
 
-                        // Every stored row with this GUID for the company is deleted before the
-                        // name filter below runs. A node whose name is not in productNames
-                        // therefore loses its stored rows and gets no new one.
-                        foreach (var deleteOldItem in unitOfWork.Items.GetList().Where(oldItem => oldItem.ItemId == itemId && oldItem.CompanyId == company.Guid).ToList())
-                        {
-                            unitOfWork.Items.Delete(deleteOldItem.Id);
-                        }
-
                         // The item name is read from the NAME attribute, and the alias from the
                         // second NAME entry (index 1) of the language name list.
                         string itemName = TallyUtil.ReadAttribute(node, "NAME");
 
                         if (productNames == null || productNames.Any(i => i == itemName))
                         {
+                            // Every stored row with this GUID for the company is replaced by the
+                            // new one. A node whose name is not in productNames keeps its stored
+                            // rows.
+                            foreach (var deleteOldItem in unitOfWork.Items.GetList().Where(oldItem => oldItem.ItemId == itemId && oldItem.CompanyId == company.Guid).ToList())
+                            {
+                                unitOfWork.Items.Delete(deleteOldItem.Id);
+                            }
+
                             string itemAliasName = TallyUtil.ReadInnerNode(node, "NAME", "LANGUAGENAME.LIST/NAME.LIST/", 1);
 
                             string itemGroup = TallyUtil.ReadString(node, "PARENT");
@@ -1916,9 +1916,7 @@ namespace DraroTra.Import
                                 if (chargesTotal == null)
                                 {
                                     //SalesInvoice added with no item present.
-                                    var taxAndCharges = unitOfWork.TaxAndChargesLines.GetList().Where(p => p.SalesInvoiceId == salesInvoiceId).FirstOrDefault();
-
-                                    if (taxAndCharges != null)
+                                    foreach (var taxAndCharges in unitOfWork.TaxAndChargesLines.GetList().Where(p => p.SalesInvoiceId == salesInvoiceId).ToList())
                                     {
                                         //Delete the chargeLine and TaxLine also
                                         unitOfWork.TaxAndChargesLines.Delete(taxAndCharges.Id);
@@ -2321,7 +2319,7 @@ namespace DraroTra.Import
                         decimal closingBalance = TallyUtil.ReadAmount(outstanding, "CLOSINGBALANCE").BaseCurrencyAmount;
 
                         //If existing record of the given customer id found,then clear it
-                        foreach (CustomerOutstanding item in uow.CustomerOutstanding.GetList().Where(gp => gp.Timestamp == outstandingDate && gp.CompanyId == company.Guid && gp.CustomerId == customerId))
+                        foreach (CustomerOutstanding item in uow.CustomerOutstanding.GetList().Where(gp => gp.CompanyId == company.Guid && gp.CustomerId == customerId))
                         {
                             uow.CustomerOutstanding.Delete(item.Id);
                         }
@@ -3148,25 +3146,27 @@ namespace DraroTra.Import
                                 }
 
                             }
-                            // This loop also runs when the stored alter id is unchanged, so new
-                            // lines are added on top of the existing ones for that voucher.
+                            else
+                            {
+                                // The alter id is unchanged, so the stored lines stay as they are.
+                                continue;
+                            }
                             foreach (XmlNode subNode in node.SelectNodes("ALLINVENTORYENTRIES.LIST"))
                             {
                                 string itemName = TallyUtil.ReadString(subNode, "STOCKITEMNAME");
                                 string itemId = TallyUtil.ReadString(subNode, "STOCKITEMGUID");
                                 TallyQuantity tq = TallyUtil.ReadQty(subNode, "ACTUALQTY");
-                                decimal qty = tq.Quantity;
                                 string uom = tq.UOM;
-                                // Lines with no pre-closure date keep 1 January 2000 as their
-                                // short-close date, so that date stands for "not short-closed" in
-                                // the table.
-                                DateTime shortClosedDate = new DateTime(2000, 01, 01);
 
-                                // One status line is written per batch allocation, so an item with
-                                // two batches gives two lines carrying the same item quantity. An
-                                // item entry with no batch allocations writes no line at all.
+                                // One status line is written per batch allocation, each with the
+                                // quantity of its batch. An item entry with no batch allocations
+                                // writes no line at all.
                                 foreach (XmlNode batchNode in subNode.SelectNodes("./BATCHALLOCATIONS.LIST"))
                                 {
+                                    // Lines with no pre-closure date keep 1 January 2000 as their
+                                    // short-close date, so that date stands for "not short-closed"
+                                    // in the table.
+                                    DateTime shortClosedDate = new DateTime(2000, 01, 01);
                                     OrderStatusLine orderStatusLine = new OrderStatusLine();
                                     // Only items already in the local item table get a status
                                     // line; entries for other stock items are skipped without
@@ -3176,7 +3176,7 @@ namespace DraroTra.Import
                                         orderStatusLine.ItemName = itemName;
                                         orderStatusLine.ItemId = itemId;
                                         orderStatusLine.OrderStatusId = orderStatus.OrderId;
-                                        orderStatusLine.Qty = qty;
+                                        orderStatusLine.Qty = TallyUtil.ReadQty(batchNode, "ACTUALQTY").Quantity;
                                         orderStatusLine.UnitOfMeasure = uom;
                                         orderStatusLine.ShortCloseDate = shortClosedDate;
 
@@ -3256,7 +3256,7 @@ namespace DraroTra.Import
                 using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     var company = uow.Company.GetList().Where(x => x.CompanyName == companyName).FirstOrDefault();
-                    var allOrdersFromDb = uow.CustomerOrder.GetList().Where(x => x.CompanyId == company.Guid && x.OrderDate >= startDate && x.IsPosted == true).ToList();
+                    var allOrdersFromDb = uow.CustomerOrder.GetList().Where(x => x.TallyCompanyId == company.Guid && x.OrderDate >= startDate && x.IsPosted == true).ToList();
 
                     _logger.Debug("ImportWorker|" + Session.UserName + "|Order count in database table - " + allOrdersFromDb.Count() + "^");
                     _logger.Debug("ImportWorker|" + Session.UserName + "|^");
