@@ -341,7 +341,7 @@ namespace DraroTra.Export
                             if (dayStatus != null && (string.IsNullOrEmpty(dayStatus.Message) || dayStatus.Message.Equals("Process is not started yet")))
                             {
                                 dayStatus.Message = "Failed. check last time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture.DateTimeFormat);
-                                dayStatus.SuccessCount += 1;
+                                dayStatus.SuccessCount = 0;
                                 uow.DayStatus.Update(dayStatus);
                             }
                         }
@@ -372,7 +372,7 @@ namespace DraroTra.Export
                             if (dayStatus != null && (string.IsNullOrEmpty(dayStatus.Message) || dayStatus.Message.Equals("Process is not started yet")))
                             {
                                 dayStatus.Message = "Failed. check last time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture.DateTimeFormat);
-                                dayStatus.SuccessCount += 1;
+                                dayStatus.SuccessCount = 0;
                                 uow.DayStatus.Update(dayStatus);
                             }
                         }
@@ -403,7 +403,7 @@ namespace DraroTra.Export
                                 if (string.IsNullOrEmpty(dayStatus.Message) || dayStatus.Message.Equals("Process is not started yet"))
                                 {
                                     dayStatus.Message = "Failed. check last time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture.DateTimeFormat);
-                                    dayStatus.SuccessCount += 1;
+                                    dayStatus.SuccessCount = 0;
                                     uow.DayStatus.Update(dayStatus);
                                 }
                             }

@@ -407,13 +407,14 @@ namespace DraroTra.Import
                                .FirstOrDefault();
                     SaveValueInSettingsDb(unitOfWork, processedForItemSync, TextMessageHelper.Process_Item_Status, "False");
 
-                    // Messages containing "SQL logic error" are only logged. The exception is
-                    // swallowed, and neither the sync status nor the day status is updated for
+                    // Messages containing "SQL logic error" are logged and marked in the sync
+                    // status. The exception is swallowed, and the day status is not updated for
                     // that case. Every other exception marks a Tally error, records the failure,
                     // and is rethrown with "throw;" so the original stack trace is kept.
                     if (ex.Message.Contains("SQL logic error"))
                     {
                         ErrorLogger.LogError(_logger, "Items", ex.Message + "^");
+                        SaveSyncStatusInDb(unitOfWork, GetSyncStatusObject(unitOfWork, TextMessageHelper.Skus), SyncStatusCondition.TallyError);
                     }
                     else
                     {
@@ -1991,11 +1992,12 @@ namespace DraroTra.Import
                     _logMessage = "Exception in Sales Invoice sync. Exception is - " + e.Message;
                     LiveLoggingToNewRelic(companyName, "Sales Invoice Sync", _functionality, _logMessage);
 
-                    // SQL logic errors are only logged. They are swallowed without updating status
-                    // or rethrowing, so the caller sees success.
+                    // SQL logic errors are logged and recorded in the sync status. They are not
+                    // rethrown, so the caller goes on with its next module.
                     if (e.Message.Contains("SQL logic error"))
                     {
                         ErrorLogger.LogError(_logger, "Sales Invoice", e.Message + "^");
+                        SaveSyncStatusInDb(unitOfWork, GetSyncStatusObject(unitOfWork, TextMessageHelper.SalesInvoices), SyncStatusCondition.TallyError);
                     }
                     else
                     {
@@ -2039,11 +2041,12 @@ namespace DraroTra.Import
                 var tally = new TallyConnector(Common.Session.TallyIp, Common.Session.TallyPort);
                 List<string> guids = new List<string>();
                 // The session flags are set before each check so the UI reflects the latest
-                // result. IsTallyOpen is not cleared here when the check fails.
+                // result, and cleared when the check fails.
                 Common.Session.IsTallyOpen = true;
                 if (!tally.IsTallyOpen())
                 {
                     Common.ErrorLogger.LogError(_logger, "Sales Invoice", "Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
+                    Common.Session.IsTallyOpen = false;
                     throw new Exception("Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort);
                 }
                 Common.Session.TallyIsEducational = false;
@@ -2873,11 +2876,15 @@ namespace DraroTra.Import
                         // payment is disposed before the next payment starts.
                         using (UnitOfWork uow = new UnitOfWork(Session.ConnectionString, OrchidDALBase.ConnectionType.SQLite))
                         {
-                            // The company is matched by comparing CompanyCode with the payment's
-                            // CompanyId as text. When nothing matches, FirstOrDefault gives null,
-                            // and the CompanyName access below throws; that exception leaves the
-                            // method.
+                            // The company is matched by comparing its Guid with the payment's
+                            // CompanyId as text. A payment whose company is not stored is logged
+                            // and skipped, and the remaining payments go on.
                             Company company = uow.Company.GetList().Where(a => a.Guid == customerPayment.CompanyId.ToString()).FirstOrDefault<Company>();
+                            if (company == null)
+                            {
+                                ErrorLogger.LogError(ImportController._logger, "Receipt", "Company " + customerPayment.CompanyId + " of Customer Payment " + customerPayment.PaymentId + " not found in database^");
+                                continue;
+                            }
                             // Tally availability is re-checked for every payment, so a failure
                             // partway through stops the remaining payments, while work already
                             // done for earlier payments stays done.
