@@ -288,6 +288,11 @@ namespace ConnectorTests
             {
                 AddCompany(uow);
                 uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = "demo-cust-gupta-agencies", Guid = "demo-cust-gupta-agencies", CompanyId = CompanyGuid, CustomerName = "Gupta Agencies", State = "Maharashtra", IsPosted = true });
+                // Fetched by an earlier sync and posted to Tally since; the cloud serves them again, as they are now.
+                uow.CustomerOrder.Add(new CustomerOrder { OrderId = "ORD-1002", ElmerenOrderId = "ORD-1002", CompanyId = "ELM-COMP-101", TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-gupta-agencies", OrderDate = new DateTime(2024, 6, 1), IsPosted = true, PostingMessage = "Created", VoucherGuid = "demo-voucher-1002", RetryCount = 1 });
+                uow.CustomerOrderItemLines.Add(new CustomerOrderItemLines { OrderId = "ORD-1002", ItemId = "demo-item-toor-dal-1kg", CompanyId = CompanyGuid, Qty = 20m });
+                uow.CustomerPayment.Add(new CustomerPayment { PaymentId = "PAY-2002", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-gupta-agencies", Amount = 2500m, IsPosted = true, PostingMessage = "Created", RetryCount = 2, ImportedOn = new DateTime(2024, 6, 17) });
+                uow.BillReferences.Add(new BillReferences { CompanyId = CompanyGuid, CustomerPaymentId = "PAY-2002", BillReferenceAmount = 2500m });
             }
             using (var form = new MainForm())
             {
@@ -301,6 +306,19 @@ namespace ConnectorTests
                 {
                     Assert.Equal(new[] { "ORD-1002", "ORD-1005" }, uow.CustomerOrder.GetList().Select(x => x.OrderId).OrderBy(x => x));
                     Assert.Equal(new[] { "PAY-2002" }, uow.CustomerPayment.GetList().Select(x => x.PaymentId));
+                    // The stored rows take the cloud's data and keep their posting state.
+                    var order = uow.CustomerOrder.GetList().Single(x => x.OrderId == "ORD-1002");
+                    Assert.Equal(new DateTime(2024, 6, 11), order.OrderDate.Date);
+                    Assert.True(order.IsPosted);
+                    Assert.Equal(1m, order.RetryCount);
+                    Assert.Equal("demo-voucher-1002", order.VoucherGuid);
+                    Assert.Equal(25m, uow.CustomerOrderItemLines.GetList().Single(x => x.OrderId == "ORD-1002").Qty);
+                    var payment = uow.CustomerPayment.GetList().Single();
+                    Assert.Equal(3000m, payment.Amount);
+                    Assert.True(payment.IsPosted);
+                    Assert.Equal(2m, payment.RetryCount);
+                    Assert.Equal(new DateTime(2024, 6, 17), payment.ImportedOn);
+                    Assert.Equal(3000m, uow.BillReferences.GetList().Single().BillReferenceAmount);
                 }
                 form.Close();
             }

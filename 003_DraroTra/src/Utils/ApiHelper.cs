@@ -2143,7 +2143,9 @@ namespace DraroTra.Utils
                                         string narration = paymentReference;
                                         // PaymentId together with CompanyId decides between insert
                                         // and update. Both paths add to totalRecordCount, so the
-                                        // total counts payments received, not only new ones.
+                                        // total counts payments received, not only new ones. An
+                                        // update keeps the stored row's key, import time and its
+                                        // posting, confirmation and retry state.
                                         var existingPayment = unitOfWork.CustomerPayment.GetList().Where(x => x.PaymentId == paymentId && x.CompanyId == companyId).FirstOrDefault();
                                         var customerPayment = new CustomerPayment
                                         {
@@ -2175,6 +2177,14 @@ namespace DraroTra.Utils
                                         }
                                         else
                                         {
+                                            customerPayment.Id = existingPayment.Id;
+                                            customerPayment.ImportedOn = existingPayment.ImportedOn;
+                                            customerPayment.IsPosted = existingPayment.IsPosted;
+                                            customerPayment.PostedOn = existingPayment.PostedOn;
+                                            customerPayment.PostingMessage = existingPayment.PostingMessage;
+                                            customerPayment.IsConfirmed = existingPayment.IsConfirmed;
+                                            customerPayment.ConfirmedOn = existingPayment.ConfirmedOn;
+                                            customerPayment.RetryCount = existingPayment.RetryCount;
                                             unitOfWork.CustomerPayment.Update(customerPayment);
                                             DataResult = false;
                                             totalRecordCount++;
@@ -2196,6 +2206,7 @@ namespace DraroTra.Utils
                                         }
                                         else
                                         {
+                                            billReference.Id = existingBillReference.Id;
                                             unitOfWork.BillReferences.Update(billReference);
                                         }
                                     }
@@ -2409,11 +2420,10 @@ namespace DraroTra.Utils
                                             var objFromOrderList = uow.CustomerOrder.GetList().Where(x => x.OrderId == orderId && x.TallyCompanyId == tallyCompanyId).FirstOrDefault();
                                             CustomerOrder saveOrderObj = objFromOrderList;
 
-                                            // The record found above is discarded and a new
-                                            // instance is always built, so Update receives an
-                                            // unloaded object carrying only the fields set below;
-                                            // the lookup decides only between Add and Update.
-                                            saveOrderObj = new CustomerOrder();
+                                            // A stored order is updated in place, so it keeps its
+                                            // key, its voucher and its posting and confirmation
+                                            // state; only a new order gets the defaults below.
+                                            saveOrderObj = objFromOrderList ?? new CustomerOrder();
 
                                             saveOrderObj.ElmerenOrderId = sid;
                                             saveOrderObj.OrderId = orderId;
@@ -2435,14 +2445,17 @@ namespace DraroTra.Utils
                                             saveOrderObj.ShipToAddress3 = shipToAddress3;
                                             saveOrderObj.ShipToState = shipToState;
                                             saveOrderObj.ShipToGstin = shipToGstin;
-                                            saveOrderObj.ImportedOn = DateTime.Now;
-                                            saveOrderObj.IsConfirmed = false;
-                                            saveOrderObj.IsPosted = false;
-                                            // A fixed early date marks the order as not yet
-                                            // posted, together with IsPosted false and a zero
-                                            // retry count.
-                                            saveOrderObj.PostedOn = new DateTime(2000, 1, 1);
-                                            saveOrderObj.RetryCount = decimal.Zero;
+                                            if (objFromOrderList == null)
+                                            {
+                                                saveOrderObj.ImportedOn = DateTime.Now;
+                                                saveOrderObj.IsConfirmed = false;
+                                                saveOrderObj.IsPosted = false;
+                                                // A fixed early date marks the order as not yet
+                                                // posted, together with IsPosted false and a zero
+                                                // retry count.
+                                                saveOrderObj.PostedOn = new DateTime(2000, 1, 1);
+                                                saveOrderObj.RetryCount = decimal.Zero;
+                                            }
 
                                             if (objFromOrderList == null)
                                             {
@@ -2490,10 +2503,9 @@ namespace DraroTra.Utils
 
                                                 CustomerOrderItemLines obj = orderItemObjFromOrderList;
 
-                                                // As with the order header, the found item line is
-                                                // replaced by a new instance, so the lookup result
-                                                // only selects Add or Update.
-                                                obj = new CustomerOrderItemLines();
+                                                // As with the order header, a stored item line is
+                                                // updated in place and keeps its key.
+                                                obj = orderItemObjFromOrderList ?? new CustomerOrderItemLines();
 
                                                 obj.ItemId = itemId;
                                                 obj.OrderId = orderId;
