@@ -8,7 +8,8 @@
 //                   customerPaymentPostingConfirmation|customerPostedPayment|postOrderStatus|tallyStatus>
 //                   JSON array (an object counts as one row) -> kept in memory per endpoint (Received) and answered
 //                   {"status":"success","data":[{"<id>":"..","status":"success"}]}, one entry a row, the id copied from
-//                   the row's field (IdFields); a row without that field gets "status":"fail". tallyStatus: "data":[].
+//                   the row's field (IdFields); a row without that field gets "status":"fail", and a request none of
+//                   whose rows was accepted is answered "status":"fail" (still HTTP 200). tallyStatus: "data":[].
 //   /v1/tally/setting  POST with an object -> merged into the settings ("workflow" or "WORKFLOW" both land in WORKFLOW);
 //                   GET, or POST with an empty body -> {"status":"success","data":{TALLY_IP,...,WORKFLOW:{..}}}.
 //   POST /v1/tally/getCustomerOrder, /v1/tally/getCustomerPayment {"page":n,...} -> rows of orders.json / payments.json,
@@ -208,7 +209,9 @@ namespace StandIns
                 if (string.IsNullOrEmpty(id)) result["message"] = fields[1] + " is missing";
                 results.Add(result);
             }
-            return new JObject { ["status"] = "success", ["data"] = results };
+            // A request none of whose rows was accepted failed as a whole.
+            bool none = results.Count > 0 && results.All(r => (string)r["status"] == "fail");
+            return new JObject { ["status"] = none ? "fail" : "success", ["data"] = results };
         }
 
         static JObject Fail(string message) => new JObject { ["status"] = "fail", ["message"] = message };

@@ -372,5 +372,31 @@ namespace ConnectorTests
                 Assert.True(uow.CustomerOrder.GetList().Single(x => x.OrderId == "ORD-0900").IsConfirmed);
             }
         }
+
+        [Fact]
+        public void WorkerPassRecordsAsFailedTheItemsAndInvoicesTheCloudRefuses()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                AddCompany(uow);
+                // Rows without their id: the cloud accepts none of them and answers HTTP 200 with the status "fail".
+                uow.Items.Add(new Items { Id = Guid.NewGuid(), CompanyId = CompanyGuid, ItemName = "Loose Sugar", ItemAliasName = "", UnitOfMeasure = "Kg" });
+                uow.SalesInvoice.Add(new SalesInvoice { Id = Guid.NewGuid(), SalesInvoiceNo = "2", CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", SalesInvoiceDate = DateTime.Today, OriginalInvoiceDate = DateTime.Today });
+            }
+            int before = Received("tallyStatus").Count;
+
+            ImportWorker.RunOnce();
+
+            var status = Received("tallyStatus").Skip(before).ToList();
+            Assert.Contains(status, x => (string)x["StatusType"] == "Product Master Post To ElmeRen" && ((string)x["Message"]).StartsWith("Failed."));
+            Assert.Contains(status, x => (string)x["StatusType"] == "Customer Invoice Post To ElmeRen" && ((string)x["Message"]).StartsWith("Failed."));
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                Assert.Equal("False", uow.Settings.GetList().Single(x => x.Key == "PROCESS_API_STATUS").Value);
+                Assert.False(uow.Items.GetList().Single().IsPosted);
+                Assert.False(uow.SalesInvoice.GetList().Single().IsPosted);
+            }
+        }
     }
 }

@@ -165,8 +165,8 @@ namespace DraroTra.Utils
                         int itemsPostCount = 0;
 
                         // When the overall status is anything other than "success" (compared
-                        // without case), no record is updated and no status is saved, yet the
-                        // method still returns true.
+                        // without case), no record is updated, the failure is saved and the
+                        // method returns false.
                         if (itemstatus.ToLower() == "success")
                         {
                             _logMessage = "Item Posting success";
@@ -242,6 +242,14 @@ namespace DraroTra.Utils
                                     throw;
                                 }
                             }
+                        }
+                        else
+                        {
+                            ErrorLogger.LogError(_logger, "Items", "Status - " + itemstatus + ", Response - " + itemsApiResponse + "^");
+                            SaveValueInSettingsDb(uow, processStatus, TextMessageHelper.Process_Api_Status, "False");
+                            SaveSyncStatusInDb(uow, syncstatus, SyncStatusCondition.ApiErrorForOthers);
+                            SendStatusToDataGridViewAndNewRelic(_companyName, "Item Post", false, "Status - " + itemstatus + ", Response - " + itemsApiResponse, false);
+                            return false;
                         }
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + itemsPostCount.ToString() + " items^");
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -433,6 +441,13 @@ namespace DraroTra.Utils
                                 }
                             }
                         }
+                        else
+                        {
+                            ErrorLogger.LogError(_logger, "Customer", "Status - " + customerStatus + ", Response - " + customersApiResponse + "^");
+                            SaveValueInSettingsDb(uow, processStatus, TextMessageHelper.Process_Api_Status, "False");
+                            SendStatusToDataGridViewAndNewRelic(_companyName, "Customer Post", false, "Status - " + customerStatus + ", Response - " + customersApiResponse, false);
+                            return false;
+                        }
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + customerPostCount.ToString() + " customers^");
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
                     }
@@ -465,9 +480,9 @@ namespace DraroTra.Utils
 
         /// <summary>
         /// Builds one request per invoice, with its item and tax lines, and posts them all in a
-        /// single call. It returns false only when the HTTP code is rejected or an exception
-        /// reaches the outer catch. A body whose status is not "success", or a body with no "data",
-        /// still returns true.
+        /// single call. It returns false only when the HTTP code is rejected, the body's status is
+        /// not "success" or an exception reaches the outer catch. A body with no "data" still
+        /// returns true.
         /// </summary>
         public bool PostSalesInvoice(List<SalesInvoice> salesInvoiceList)
         {
@@ -637,9 +652,9 @@ namespace DraroTra.Utils
                     string resultStatus = JObject.Parse(json)["status"].ToString();
                     int salesInvoicePostedCount = 0;
 
-                    // Any other status skips the per-invoice update and the settings writes. No
-                    // invoice is marked, the sync status stays at PostStarting, and the method
-                    // still returns true.
+                    // Any other status skips the per-invoice update. No invoice is marked, the
+                    // failure is saved in the settings and the sync status, and the method
+                    // returns false.
                     if (resultStatus.ToLower() == "success")
                     {
                         _logMessage = "Sales Invoice Posting success";
@@ -728,6 +743,14 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Sales Invoice", "Status - " + resultStatus + ", Response - " + json + "^");
+                        SaveValueInSettingsDb(unitOfWork, processApiStatus, TextMessageHelper.Process_Api_Status, "False");
+                        SaveSyncStatusInDb(unitOfWork, salesInvoiceSyncStatus, SyncStatusCondition.ApiErrorForOthers);
+                        SendStatusToDataGridViewAndNewRelic(_companyName, "Sales Invoice Post", false, "Status - " + resultStatus + ", Response - " + json, false);
+                        return false;
+                    }
 
                     _appLogger.Info("ImportWorker" + "|" + Session.UserName + "|" + "Posted " + salesInvoicePostedCount.ToString() + " Sales Invoices" + "^");
                     _appLogger.Info("ImportWorker" + "|" + Session.UserName + "|" + "^");
@@ -769,8 +792,8 @@ namespace DraroTra.Utils
         /// <summary>
         /// Posts the whole list in one request and returns true only when the call completes
         /// without an unhandled exception. A non-200 reply returns false. A reply whose status is
-        /// not "success" still returns true, with no records updated and the sync status left at
-        /// PostStarting.
+        /// not "success" returns false too, with no records updated and the sync status set to
+        /// ApiErrorForOthers.
         /// </summary>
         public bool PostCustomerOutstanding(List<CustomerOutstanding> customerOutstandingList)
         {
@@ -867,8 +890,7 @@ namespace DraroTra.Utils
                     // This throws if the body is not a JSON object or has no "status" member. That
                     // exception reaches the outer catch, and the method returns false.
                     string status = JObject.Parse(res)["status"].ToString();
-                    // The counter is kept outside the success branch so the final log line reports
-                    // 0 when the status is not "success".
+                    // The counter is kept outside the success branch for the final log line.
                     int i = 0;
                     if (status.ToLower() == "success")
                     {
@@ -936,6 +958,14 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        DraroTra.Common.ErrorLogger.LogError(_logger, "Customer Outstanding", "Status - " + status + ", Response - " + res + "^");
+                        SaveValueInSettingsDb(unitOfWork, ProcessApiStatus, TextMessageHelper.Process_Api_Status, "False");
+                        SaveSyncStatusInDb(unitOfWork, syncstatusObj, SyncStatusCondition.ApiErrorForOthers);
+                        SendStatusToDataGridViewAndNewRelic(_companyName, "Customer Outstanding Post", false, "Status - " + status + ", Response - " + res, false);
+                        return false;
+                    }
                      _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + i.ToString() + " Customer Outstandings^");
                      _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
                 }
@@ -965,7 +995,7 @@ namespace DraroTra.Utils
         /// <summary>
         /// Posts the given stocks in one request and records the per-item result on each stock,
         /// along with the status flag, time and sync status in the database. Returns true on
-        /// success or a non-"success" status, and false on a non-success response code or an
+        /// success, and false on a non-success response code, a non-"success" status or an
         /// exception.
         /// </summary>
         public bool PostStock(List<PriroLio.Models.Stock> stockList)
@@ -1085,8 +1115,7 @@ namespace DraroTra.Utils
                     string status = JObject.Parse(response)["status"].ToString();
                     int stockCount = 0;
                     // The comparison ignores case, so "Success" and "SUCCESS" pass. Any other
-                    // status skips all record updates but still returns true, with a posted count
-                    // of 0.
+                    // status skips all record updates, saves the failure and returns false.
                     if (status.ToLower() == "success")
                     {
                         _logMessage = "Stock Posting success";
@@ -1171,6 +1200,14 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Stock", $"Status - {status}, Response - {response}^");
+                        SaveValueInSettingsDb(unitOfWork, processAPIStatus, TextMessageHelper.Process_Api_Status, "False");
+                        SaveSyncStatusInDb(unitOfWork, syncStatusObject, SyncStatusCondition.ApiErrorForOthers);
+                        SendStatusToDataGridViewAndNewRelic(_companyName, "Stock Post", false, $"Status - {status}, Response - {response}", false);
+                        return false;
+                    }
 
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + stockCount + " Stocks^");
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -1203,8 +1240,8 @@ namespace DraroTra.Utils
 
         /// <summary>
         /// Posts order confirmation status for orders whose company exists in the local database.
-        /// Returns false on a non-success response code or on any exception. Unlike stock posting,
-        /// it writes no settings or sync status.
+        /// Returns false on a non-success response code or status, or on any exception. Unlike
+        /// stock posting, it writes no settings or sync status.
         /// </summary>
         public static bool PostCustomerOrder(List<PriroLio.Models.CustomerOrder> customerOrderList)
         {
@@ -1299,6 +1336,11 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Post Customer Order", $"Status - {status}, Response - {result}^");
+                        return false;
+                    }
 
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + customerOrderCount + " Customer Order Status^");
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -1317,7 +1359,7 @@ namespace DraroTra.Utils
         }
         /// <summary>
         /// Posts payment posting confirmations for payments whose company exists locally. Returns
-        /// false on a non-success response code or on any exception.
+        /// false on a non-success response code or status, or on any exception.
         /// </summary>
         public static bool PostCustomerPaymentPostingConfirmation(List<PriroLio.Models.CustomerPaymentPostingConfirmation> customerPaymentPostingConfirmationList)
         {
@@ -1390,6 +1432,11 @@ namespace DraroTra.Utils
                             customerPaymentPostingConfirmationCount++;
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Customer Payment Posting Confirmation", $"Status - {status}, Response - {result}^");
+                        return false;
+                    }
 
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + customerPaymentPostingConfirmationCount + " Customer Payment Confirmations^");
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -1457,7 +1504,7 @@ namespace DraroTra.Utils
                     int updateCount = 0;
 
                     // The comparison ignores case; any other status leaves every payment
-                    // unconfirmed, yet the method still returns true.
+                    // unconfirmed and the method returns false.
                     if (status.ToLower() == "success")
                     {
                         try
@@ -1502,6 +1549,11 @@ namespace DraroTra.Utils
                                 throw;
                             }
                         }
+                    }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Customer Posted Payment", "Status - " + status + ", Response - " + output + "^");
+                        return false;
                     }
                     // Logged through the application logger under the ImportWorker tag, not the
                     // ApiHelper tag used elsewhere here.
@@ -2014,9 +2066,14 @@ namespace DraroTra.Utils
 
 
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Order Status", "Status - " + status_ + ", Response - " + apiResponse_Content + "^");
+                        return false;
+                    }
                 }
-                // Returns true once the call itself succeeded, even if no record matched
-                // (successCount 0) or the overall status was not "success".
+                // Returns true once the call itself succeeded with the status "success", even if
+                // no record matched (successCount 0).
                 return true;
             }
             catch (Exception ex)
