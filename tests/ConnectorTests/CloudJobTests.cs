@@ -336,6 +336,8 @@ namespace ConnectorTests
                     uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = id, Guid = id, CompanyId = CompanyGuid, CustomerName = name, State = "Maharashtra" });
                 uow.CustomerOutstanding.Add(new CustomerOutstanding { Id = Guid.NewGuid(), CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", OutstandingAmount = 4500m, Timestamp = DateTime.Now });
                 uow.Items.Add(new Items { Id = Guid.NewGuid(), ItemId = "demo-item-basmati-5kg", Guid = "demo-item-basmati-5kg", CompanyId = CompanyGuid, ItemName = "Basmati Rice 5kg", ItemAliasName = "", UnitOfMeasure = "Nos" });
+                // An item without alias: Tally gives none, so it is stored as null.
+                uow.Items.Add(new Items { Id = Guid.NewGuid(), ItemId = "demo-item-toor-dal-1kg", Guid = "demo-item-toor-dal-1kg", CompanyId = CompanyGuid, ItemName = "Toor Dal 1kg", UnitOfMeasure = "Nos" });
                 uow.Stock.Add(new Stock { Id = Guid.NewGuid(), CompanyId = CompanyGuid, ItemId = "demo-item-basmati-5kg", Godown = "Main Location", Qty = 40m, Amount = 18000m, Timestamp = DateTime.Now });
                 uow.CustomerPayment.Add(new CustomerPayment { Id = Guid.NewGuid(), PaymentId = "PAY-1900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", Amount = 100m, IsPosted = true, PostingMessage = "Created" });
                 uow.CustomerOrder.Add(new CustomerOrder { Id = Guid.NewGuid(), OrderId = "ORD-0900", ElmerenOrderId = "ORD-0900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", IsPosted = true, PostingMessage = "Created" });
@@ -350,7 +352,7 @@ namespace ConnectorTests
             var sent = sentBefore.ToDictionary(x => x.Key, x => Received(x.Key).Skip(x.Value).ToList());
             Assert.Equal(new[] { "demo-cust-gupta-agencies", "demo-cust-sharma-stores" }, sent["customers"].Select(x => (string)x["customerId"]).OrderBy(x => x));
             Assert.Equal(new[] { "demo-cust-sharma-stores" }, sent["customerOutstanding"].Select(x => (string)x["customerId"]));
-            Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["items"].Select(x => (string)x["itemId"]));
+            Assert.Equal(new[] { "demo-item-basmati-5kg", "demo-item-toor-dal-1kg" }, sent["items"].Select(x => (string)x["itemId"]).OrderBy(x => x));
             Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["stock"].Select(x => (string)x["itemId"]));
             Assert.Equal(new[] { "PAY-1900" }, sent["customerPostedPayment"].Select(x => (string)x["elmerenPaymentId"]));
             Assert.Equal(new[] { "ORD-0900" }, sent["customerOrder"].Select(x => (string)x["elmerenOrderId"]));
@@ -365,7 +367,7 @@ namespace ConnectorTests
                 Assert.Equal(new[] { "PAY-1900", "PAY-2001", "PAY-2002" }, uow.CustomerPayment.GetList().Select(x => x.PaymentId).OrderBy(x => x));
                 Assert.All(uow.Customers.GetList(), x => Assert.True(x.IsPosted));
                 Assert.True(uow.CustomerOutstanding.GetList().Single().IsPosted);
-                Assert.True(uow.Items.GetList().Single().IsPosted);
+                Assert.All(uow.Items.GetList(), x => Assert.True(x.IsPosted));
                 Assert.True(uow.Stock.GetList().Single().IsPosted);
                 Assert.True(uow.SalesInvoice.GetList().Single().IsPosted);
                 Assert.True(uow.OrderStatus.GetList().Single().IsPosted);

@@ -96,11 +96,12 @@ namespace DraroTra.Utils
                         var itembody = new items();
                         itembody.companyId = item.CompanyId;
                         itembody.itemId = item.ItemId;
-                        // Trim is called on the name and alias before nulls are replaced, so a
-                        // null ItemName or ItemAliasName throws here and fails the whole batch
-                        // through the outer catch.
+                        // Trim is called on the name before nulls are replaced, so a null
+                        // ItemName throws here and fails the whole batch through the outer catch;
+                        // an item without alias (null) keeps a null alias until the nulls are
+                        // replaced below.
                         itembody.itemName = item.ItemName.Trim();
-                        itembody.itemAliasName = item.ItemAliasName.Trim();
+                        itembody.itemAliasName = item.ItemAliasName?.Trim();
                         itembody.itemGroup = item.ItemGroup;
                         itembody.itemCategory = item.ItemCategory;
                         itembody.partCode = item.PartCode;
