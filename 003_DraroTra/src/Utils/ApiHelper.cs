@@ -1421,9 +1421,12 @@ namespace DraroTra.Utils
                         foreach (var data in JObject.Parse(result)["data"].Children())
                         {
                             // Entries are matched on "elmerenPaymentId". A missing field throws,
-                            // and the outer catch returns false.
+                            // and the outer catch returns false; an id that matches no payment
+                            // sent is skipped.
                             string elmerenPaymentId = (data["elmerenPaymentId"]).ToString();
                             var customerPaymentPostingConfirmation = customerPaymentPostingConfirmationList.Where(x => x.ElmerenPaymentId == elmerenPaymentId).FirstOrDefault();
+                            if (customerPaymentPostingConfirmation == null)
+                                continue;
                             // Every matched payment is marked posted, whatever the per-entry
                             // result. PostingMessage holds the overall response status.
                             customerPaymentPostingConfirmation.IsPosted = true;
@@ -2230,7 +2233,6 @@ namespace DraroTra.Utils
                                         if (existingPayment == null)
                                         {
                                             unitOfWork.CustomerPayment.Add(customerPayment);
-                                            DataResult = false;
                                             totalRecordCount++;
                                         }
                                         else
@@ -2244,7 +2246,6 @@ namespace DraroTra.Utils
                                             customerPayment.ConfirmedOn = existingPayment.ConfirmedOn;
                                             customerPayment.RetryCount = existingPayment.RetryCount;
                                             unitOfWork.CustomerPayment.Update(customerPayment);
-                                            DataResult = false;
                                             totalRecordCount++;
                                         }
                                         // Each payment has one bill reference, found by CompanyId
@@ -2278,7 +2279,7 @@ namespace DraroTra.Utils
                                     SaveDayStatusValueInDatabase(unitOfWork, daystatusList, TextMessageHelper.CustomerPaymentSync, TextBody);
                                     // This grid and monitoring status is also sent once per page
                                     // and reflects DataResult as it stands after this page's
-                                    // payments.
+                                    // payments: an error once any payment so far was skipped.
                                     if (DataResult == false)
                                     {
                                         SendStatusToDataGridViewAndNewRelic(company.CompanyName, "Customer Payment Sync", true, TextMessageHelper.ApiSyncToDbSyncWithoutError, false);
@@ -2518,19 +2519,11 @@ namespace DraroTra.Utils
                                             if (objFromOrderList == null)
                                             {
                                                 uow.CustomerOrder.Add(saveOrderObj);
-                                                // A saved order resets isSyncError, so a missing
-                                                // customer earlier in the same run no longer
-                                                // produces the error status below unless another one
-                                                // follows.
-                                                isSyncError = false;
                                                 orderCount = orderCount + 1;
                                             }
                                             else
                                             {
                                                 uow.CustomerOrder.Update(saveOrderObj);
-                                                // Same reset as the Add branch: the flag reflects
-                                                // only failures after the last saved order.
-                                                isSyncError = false;
                                                 orderCount = orderCount + 1;
                                             }
 
