@@ -314,6 +314,11 @@ namespace ConnectorTests
             {
                 AddCompany(uow);
                 uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = "demo-cust-gupta-agencies", Guid = "demo-cust-gupta-agencies", CompanyId = CompanyGuid, CustomerName = "Gupta Agencies", State = "Maharashtra", IsPosted = true });
+                // Fetched by an earlier sync and posted to Tally since; the cloud serves them again, as they are now.
+                uow.CustomerOrder.Add(new CustomerOrder { OrderId = "ORD-1002", ElmerenOrderId = "ORD-1002", CompanyId = "ELM-COMP-101", TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-gupta-agencies", OrderDate = new DateTime(2024, 6, 1), IsPosted = true, PostingMessage = "Created", VoucherGuid = "demo-voucher-1002", RetryCount = 1 });
+                uow.CustomerOrderItemLines.Add(new CustomerOrderItemLines { OrderId = "ORD-1002", ItemId = "demo-item-toor-dal-1kg", CompanyId = CompanyGuid, Qty = 20m });
+                uow.CustomerPayment.Add(new CustomerPayment { PaymentId = "PAY-2002", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-gupta-agencies", Amount = 2500m, IsPosted = true, PostingMessage = "Created", RetryCount = 2, ImportedOn = new DateTime(2024, 6, 17) });
+                uow.BillReferences.Add(new BillReferences { CompanyId = CompanyGuid, CustomerPaymentId = "PAY-2002", BillReferenceAmount = 2500m });
             }
             using (var form = new MainForm())
             {
@@ -327,6 +332,19 @@ namespace ConnectorTests
                 {
                     Assert.Equal(new[] { "ORD-1002", "ORD-1005" }, uow.CustomerOrder.GetList().Select(x => x.OrderId).OrderBy(x => x));
                     Assert.Equal(new[] { "PAY-2002" }, uow.CustomerPayment.GetList().Select(x => x.PaymentId));
+                    // The stored rows take the cloud's data and keep their posting state.
+                    var order = uow.CustomerOrder.GetList().Single(x => x.OrderId == "ORD-1002");
+                    Assert.Equal(new DateTime(2024, 6, 11), order.OrderDate.Date);
+                    Assert.True(order.IsPosted);
+                    Assert.Equal(1m, order.RetryCount);
+                    Assert.Equal("demo-voucher-1002", order.VoucherGuid);
+                    Assert.Equal(25m, uow.CustomerOrderItemLines.GetList().Single(x => x.OrderId == "ORD-1002").Qty);
+                    var payment = uow.CustomerPayment.GetList().Single();
+                    Assert.Equal(3000m, payment.Amount);
+                    Assert.True(payment.IsPosted);
+                    Assert.Equal(2m, payment.RetryCount);
+                    Assert.Equal(new DateTime(2024, 6, 17), payment.ImportedOn);
+                    Assert.Equal(3000m, uow.BillReferences.GetList().Single().BillReferenceAmount);
                 }
                 form.Close();
             }
@@ -344,6 +362,8 @@ namespace ConnectorTests
                     uow.Customers.Add(new Customers { Id = Guid.NewGuid(), CustomerId = id, Guid = id, CompanyId = CompanyGuid, CustomerName = name, State = "Maharashtra" });
                 uow.CustomerOutstanding.Add(new CustomerOutstanding { Id = Guid.NewGuid(), CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", OutstandingAmount = 4500m, Timestamp = DateTime.Now });
                 uow.Items.Add(new Items { Id = Guid.NewGuid(), ItemId = "demo-item-basmati-5kg", Guid = "demo-item-basmati-5kg", CompanyId = CompanyGuid, ItemName = "Basmati Rice 5kg", ItemAliasName = "", UnitOfMeasure = "Nos" });
+                // An item without alias: Tally gives none, so it is stored as null.
+                uow.Items.Add(new Items { Id = Guid.NewGuid(), ItemId = "demo-item-toor-dal-1kg", Guid = "demo-item-toor-dal-1kg", CompanyId = CompanyGuid, ItemName = "Toor Dal 1kg", UnitOfMeasure = "Nos" });
                 uow.Stock.Add(new Stock { Id = Guid.NewGuid(), CompanyId = CompanyGuid, ItemId = "demo-item-basmati-5kg", Godown = "Main Location", Qty = 40m, Amount = 18000m, Timestamp = DateTime.Now });
                 uow.CustomerPayment.Add(new CustomerPayment { Id = Guid.NewGuid(), PaymentId = "PAY-1900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", Amount = 100m, IsPosted = true, PostingMessage = "Created" });
                 uow.CustomerOrder.Add(new CustomerOrder { Id = Guid.NewGuid(), OrderId = "ORD-0900", ElmerenOrderId = "ORD-0900", CompanyId = CompanyGuid, TallyCompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", IsPosted = true, PostingMessage = "Created" });
@@ -361,7 +381,7 @@ namespace ConnectorTests
             Assert.Equal(new[] { "demo-cust-gupta-agencies", "demo-cust-sharma-stores" }, sent["customers"].Select(x => (string)x["customerId"]).OrderBy(x => x));
             Assert.Equal(new[] { "Sharma Stores", "गुप्ता एजेंसीज" }, sent["customers"].Select(x => (string)x["customerName"]).OrderBy(x => x, StringComparer.Ordinal));
             Assert.Equal(new[] { "demo-cust-sharma-stores" }, sent["customerOutstanding"].Select(x => (string)x["customerId"]));
-            Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["items"].Select(x => (string)x["itemId"]));
+            Assert.Equal(new[] { "demo-item-basmati-5kg", "demo-item-toor-dal-1kg" }, sent["items"].Select(x => (string)x["itemId"]).OrderBy(x => x));
             Assert.Equal(new[] { "demo-item-basmati-5kg" }, sent["stock"].Select(x => (string)x["itemId"]));
             Assert.Equal(new[] { "PAY-1900" }, sent["customerPostedPayment"].Select(x => (string)x["elmerenPaymentId"]));
             Assert.Equal(new[] { "ORD-0900" }, sent["customerOrder"].Select(x => (string)x["elmerenOrderId"]));
@@ -376,7 +396,7 @@ namespace ConnectorTests
                 Assert.Equal(new[] { "PAY-1900", "PAY-2001", "PAY-2002" }, uow.CustomerPayment.GetList().Select(x => x.PaymentId).OrderBy(x => x));
                 Assert.All(uow.Customers.GetList(), x => Assert.True(x.IsPosted));
                 Assert.True(uow.CustomerOutstanding.GetList().Single().IsPosted);
-                Assert.True(uow.Items.GetList().Single().IsPosted);
+                Assert.All(uow.Items.GetList(), x => Assert.True(x.IsPosted));
                 Assert.True(uow.Stock.GetList().Single().IsPosted);
                 Assert.True(uow.SalesInvoice.GetList().Single().IsPosted);
                 Assert.True(uow.OrderStatus.GetList().Single().IsPosted);
@@ -388,6 +408,32 @@ namespace ConnectorTests
                     Assert.StartsWith("Success.", day.Single(x => x.CompanyId == CompanyGuid && x.StatusType == type).Message);
                     Assert.Equal("Process is not configured.", day.Single(x => x.CompanyId == "other-traders-guid" && x.StatusType == type).Message);
                 }
+            }
+        }
+
+        [Fact]
+        public void WorkerPassRecordsAsFailedTheItemsAndInvoicesTheCloudRefuses()
+        {
+            SignedIn();
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                AddCompany(uow);
+                // Rows without their id: the cloud accepts none of them and answers HTTP 200 with the status "fail".
+                uow.Items.Add(new Items { Id = Guid.NewGuid(), CompanyId = CompanyGuid, ItemName = "Loose Sugar", ItemAliasName = "", UnitOfMeasure = "Kg" });
+                uow.SalesInvoice.Add(new SalesInvoice { Id = Guid.NewGuid(), SalesInvoiceNo = "2", CompanyId = CompanyGuid, CustomerId = "demo-cust-sharma-stores", SalesInvoiceDate = DateTime.Today, OriginalInvoiceDate = DateTime.Today });
+            }
+            int before = Received("tallyStatus").Count;
+
+            ImportWorker.RunOnce();
+
+            var status = Received("tallyStatus").Skip(before).ToList();
+            Assert.Contains(status, x => (string)x["StatusType"] == "Product Master Post To ElmeRen" && ((string)x["Message"]).StartsWith("Failed."));
+            Assert.Contains(status, x => (string)x["StatusType"] == "Customer Invoice Post To ElmeRen" && ((string)x["Message"]).StartsWith("Failed."));
+            using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
+            {
+                Assert.Equal("False", uow.Settings.GetList().Single(x => x.Key == "PROCESS_API_STATUS").Value);
+                Assert.False(uow.Items.GetList().Single().IsPosted);
+                Assert.False(uow.SalesInvoice.GetList().Single().IsPosted);
             }
         }
     }

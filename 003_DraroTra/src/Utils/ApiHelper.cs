@@ -96,11 +96,12 @@ namespace DraroTra.Utils
                         var itembody = new items();
                         itembody.companyId = item.CompanyId;
                         itembody.itemId = item.ItemId;
-                        // Trim is called on the name and alias before nulls are replaced, so a
-                        // null ItemName or ItemAliasName throws here and fails the whole batch
-                        // through the outer catch.
+                        // Trim is called on the name before nulls are replaced, so a null
+                        // ItemName throws here and fails the whole batch through the outer catch;
+                        // an item without alias (null) keeps a null alias until the nulls are
+                        // replaced below.
                         itembody.itemName = item.ItemName.Trim();
-                        itembody.itemAliasName = item.ItemAliasName.Trim();
+                        itembody.itemAliasName = item.ItemAliasName?.Trim();
                         itembody.itemGroup = item.ItemGroup;
                         itembody.itemCategory = item.ItemCategory;
                         itembody.partCode = item.PartCode;
@@ -165,8 +166,8 @@ namespace DraroTra.Utils
                         int itemsPostCount = 0;
 
                         // When the overall status is anything other than "success" (compared
-                        // without case), no record is updated and no status is saved, yet the
-                        // method still returns true.
+                        // without case), no record is updated, the failure is saved and the
+                        // method returns false.
                         if (itemstatus.ToLower() == "success")
                         {
                             _logMessage = "Item Posting success";
@@ -242,6 +243,14 @@ namespace DraroTra.Utils
                                     throw;
                                 }
                             }
+                        }
+                        else
+                        {
+                            ErrorLogger.LogError(_logger, "Items", "Status - " + itemstatus + ", Response - " + itemsApiResponse + "^");
+                            SaveValueInSettingsDb(uow, processStatus, TextMessageHelper.Process_Api_Status, "False");
+                            SaveSyncStatusInDb(uow, syncstatus, SyncStatusCondition.ApiErrorForOthers);
+                            SendStatusToDataGridViewAndNewRelic(_companyName, "Item Post", false, "Status - " + itemstatus + ", Response - " + itemsApiResponse, false);
+                            return false;
                         }
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + itemsPostCount.ToString() + " items^");
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -433,6 +442,13 @@ namespace DraroTra.Utils
                                 }
                             }
                         }
+                        else
+                        {
+                            ErrorLogger.LogError(_logger, "Customer", "Status - " + customerStatus + ", Response - " + customersApiResponse + "^");
+                            SaveValueInSettingsDb(uow, processStatus, TextMessageHelper.Process_Api_Status, "False");
+                            SendStatusToDataGridViewAndNewRelic(_companyName, "Customer Post", false, "Status - " + customerStatus + ", Response - " + customersApiResponse, false);
+                            return false;
+                        }
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + customerPostCount.ToString() + " customers^");
                         _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
                     }
@@ -465,9 +481,9 @@ namespace DraroTra.Utils
 
         /// <summary>
         /// Builds one request per invoice, with its item and tax lines, and posts them all in a
-        /// single call. It returns false only when the HTTP code is rejected or an exception
-        /// reaches the outer catch. A body whose status is not "success", or a body with no "data",
-        /// still returns true.
+        /// single call. It returns false only when the HTTP code is rejected, the body's status is
+        /// not "success" or an exception reaches the outer catch. A body with no "data" still
+        /// returns true.
         /// </summary>
         public bool PostSalesInvoice(List<SalesInvoice> salesInvoiceList)
         {
@@ -637,9 +653,9 @@ namespace DraroTra.Utils
                     string resultStatus = JObject.Parse(json)["status"].ToString();
                     int salesInvoicePostedCount = 0;
 
-                    // Any other status skips the per-invoice update and the settings writes. No
-                    // invoice is marked, the sync status stays at PostStarting, and the method
-                    // still returns true.
+                    // Any other status skips the per-invoice update. No invoice is marked, the
+                    // failure is saved in the settings and the sync status, and the method
+                    // returns false.
                     if (resultStatus.ToLower() == "success")
                     {
                         _logMessage = "Sales Invoice Posting success";
@@ -728,6 +744,14 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Sales Invoice", "Status - " + resultStatus + ", Response - " + json + "^");
+                        SaveValueInSettingsDb(unitOfWork, processApiStatus, TextMessageHelper.Process_Api_Status, "False");
+                        SaveSyncStatusInDb(unitOfWork, salesInvoiceSyncStatus, SyncStatusCondition.ApiErrorForOthers);
+                        SendStatusToDataGridViewAndNewRelic(_companyName, "Sales Invoice Post", false, "Status - " + resultStatus + ", Response - " + json, false);
+                        return false;
+                    }
 
                     _appLogger.Info("ImportWorker" + "|" + Session.UserName + "|" + "Posted " + salesInvoicePostedCount.ToString() + " Sales Invoices" + "^");
                     _appLogger.Info("ImportWorker" + "|" + Session.UserName + "|" + "^");
@@ -769,8 +793,8 @@ namespace DraroTra.Utils
         /// <summary>
         /// Posts the whole list in one request and returns true only when the call completes
         /// without an unhandled exception. A non-200 reply returns false. A reply whose status is
-        /// not "success" still returns true, with no records updated and the sync status left at
-        /// PostStarting.
+        /// not "success" returns false too, with no records updated and the sync status set to
+        /// ApiErrorForOthers.
         /// </summary>
         public bool PostCustomerOutstanding(List<CustomerOutstanding> customerOutstandingList)
         {
@@ -867,8 +891,7 @@ namespace DraroTra.Utils
                     // This throws if the body is not a JSON object or has no "status" member. That
                     // exception reaches the outer catch, and the method returns false.
                     string status = JObject.Parse(res)["status"].ToString();
-                    // The counter is kept outside the success branch so the final log line reports
-                    // 0 when the status is not "success".
+                    // The counter is kept outside the success branch for the final log line.
                     int i = 0;
                     if (status.ToLower() == "success")
                     {
@@ -936,6 +959,14 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        DraroTra.Common.ErrorLogger.LogError(_logger, "Customer Outstanding", "Status - " + status + ", Response - " + res + "^");
+                        SaveValueInSettingsDb(unitOfWork, ProcessApiStatus, TextMessageHelper.Process_Api_Status, "False");
+                        SaveSyncStatusInDb(unitOfWork, syncstatusObj, SyncStatusCondition.ApiErrorForOthers);
+                        SendStatusToDataGridViewAndNewRelic(_companyName, "Customer Outstanding Post", false, "Status - " + status + ", Response - " + res, false);
+                        return false;
+                    }
                      _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + i.ToString() + " Customer Outstandings^");
                      _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
                 }
@@ -965,7 +996,7 @@ namespace DraroTra.Utils
         /// <summary>
         /// Posts the given stocks in one request and records the per-item result on each stock,
         /// along with the status flag, time and sync status in the database. Returns true on
-        /// success or a non-"success" status, and false on a non-success response code or an
+        /// success, and false on a non-success response code, a non-"success" status or an
         /// exception.
         /// </summary>
         public bool PostStock(List<PriroLio.Models.Stock> stockList)
@@ -1085,8 +1116,7 @@ namespace DraroTra.Utils
                     string status = JObject.Parse(response)["status"].ToString();
                     int stockCount = 0;
                     // The comparison ignores case, so "Success" and "SUCCESS" pass. Any other
-                    // status skips all record updates but still returns true, with a posted count
-                    // of 0.
+                    // status skips all record updates, saves the failure and returns false.
                     if (status.ToLower() == "success")
                     {
                         _logMessage = "Stock Posting success";
@@ -1171,6 +1201,14 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Stock", $"Status - {status}, Response - {response}^");
+                        SaveValueInSettingsDb(unitOfWork, processAPIStatus, TextMessageHelper.Process_Api_Status, "False");
+                        SaveSyncStatusInDb(unitOfWork, syncStatusObject, SyncStatusCondition.ApiErrorForOthers);
+                        SendStatusToDataGridViewAndNewRelic(_companyName, "Stock Post", false, $"Status - {status}, Response - {response}", false);
+                        return false;
+                    }
 
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + stockCount + " Stocks^");
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -1203,8 +1241,8 @@ namespace DraroTra.Utils
 
         /// <summary>
         /// Posts order confirmation status for orders whose company exists in the local database.
-        /// Returns false on a non-success response code or on any exception. Unlike stock posting,
-        /// it writes no settings or sync status.
+        /// Returns false on a non-success response code or status, or on any exception. Unlike
+        /// stock posting, it writes no settings or sync status.
         /// </summary>
         public static bool PostCustomerOrder(List<PriroLio.Models.CustomerOrder> customerOrderList)
         {
@@ -1299,6 +1337,11 @@ namespace DraroTra.Utils
                             }
                         }
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Post Customer Order", $"Status - {status}, Response - {result}^");
+                        return false;
+                    }
 
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + customerOrderCount + " Customer Order Status^");
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -1317,7 +1360,7 @@ namespace DraroTra.Utils
         }
         /// <summary>
         /// Posts payment posting confirmations for payments whose company exists locally. Returns
-        /// false on a non-success response code or on any exception.
+        /// false on a non-success response code or status, or on any exception.
         /// </summary>
         public static bool PostCustomerPaymentPostingConfirmation(List<PriroLio.Models.CustomerPaymentPostingConfirmation> customerPaymentPostingConfirmationList)
         {
@@ -1378,9 +1421,12 @@ namespace DraroTra.Utils
                         foreach (var data in JObject.Parse(result)["data"].Children())
                         {
                             // Entries are matched on "elmerenPaymentId". A missing field throws,
-                            // and the outer catch returns false.
+                            // and the outer catch returns false; an id that matches no payment
+                            // sent is skipped.
                             string elmerenPaymentId = (data["elmerenPaymentId"]).ToString();
                             var customerPaymentPostingConfirmation = customerPaymentPostingConfirmationList.Where(x => x.ElmerenPaymentId == elmerenPaymentId).FirstOrDefault();
+                            if (customerPaymentPostingConfirmation == null)
+                                continue;
                             // Every matched payment is marked posted, whatever the per-entry
                             // result. PostingMessage holds the overall response status.
                             customerPaymentPostingConfirmation.IsPosted = true;
@@ -1389,6 +1435,11 @@ namespace DraroTra.Utils
                             unitOfWork.CustomerPaymentPostingConfirmation.Update(customerPaymentPostingConfirmation);
                             customerPaymentPostingConfirmationCount++;
                         }
+                    }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Customer Payment Posting Confirmation", $"Status - {status}, Response - {result}^");
+                        return false;
                     }
 
                     _appLogger.Debug("ImportWorker|" + Session.UserName + "|Posted " + customerPaymentPostingConfirmationCount + " Customer Payment Confirmations^");
@@ -1457,7 +1508,7 @@ namespace DraroTra.Utils
                     int updateCount = 0;
 
                     // The comparison ignores case; any other status leaves every payment
-                    // unconfirmed, yet the method still returns true.
+                    // unconfirmed and the method returns false.
                     if (status.ToLower() == "success")
                     {
                         try
@@ -1502,6 +1553,11 @@ namespace DraroTra.Utils
                                 throw;
                             }
                         }
+                    }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Customer Posted Payment", "Status - " + status + ", Response - " + output + "^");
+                        return false;
                     }
                     // Logged through the application logger under the ImportWorker tag, not the
                     // ApiHelper tag used elsewhere here.
@@ -2014,9 +2070,14 @@ namespace DraroTra.Utils
 
 
                     }
+                    else
+                    {
+                        ErrorLogger.LogError(_logger, "Order Status", "Status - " + status_ + ", Response - " + apiResponse_Content + "^");
+                        return false;
+                    }
                 }
-                // Returns true once the call itself succeeded, even if no record matched
-                // (successCount 0) or the overall status was not "success".
+                // Returns true once the call itself succeeded with the status "success", even if
+                // no record matched (successCount 0).
                 return true;
             }
             catch (Exception ex)
@@ -2143,7 +2204,9 @@ namespace DraroTra.Utils
                                         string narration = paymentReference;
                                         // PaymentId together with CompanyId decides between insert
                                         // and update. Both paths add to totalRecordCount, so the
-                                        // total counts payments received, not only new ones.
+                                        // total counts payments received, not only new ones. An
+                                        // update keeps the stored row's key, import time and its
+                                        // posting, confirmation and retry state.
                                         var existingPayment = unitOfWork.CustomerPayment.GetList().Where(x => x.PaymentId == paymentId && x.CompanyId == companyId).FirstOrDefault();
                                         var customerPayment = new CustomerPayment
                                         {
@@ -2170,13 +2233,19 @@ namespace DraroTra.Utils
                                         if (existingPayment == null)
                                         {
                                             unitOfWork.CustomerPayment.Add(customerPayment);
-                                            DataResult = false;
                                             totalRecordCount++;
                                         }
                                         else
                                         {
+                                            customerPayment.Id = existingPayment.Id;
+                                            customerPayment.ImportedOn = existingPayment.ImportedOn;
+                                            customerPayment.IsPosted = existingPayment.IsPosted;
+                                            customerPayment.PostedOn = existingPayment.PostedOn;
+                                            customerPayment.PostingMessage = existingPayment.PostingMessage;
+                                            customerPayment.IsConfirmed = existingPayment.IsConfirmed;
+                                            customerPayment.ConfirmedOn = existingPayment.ConfirmedOn;
+                                            customerPayment.RetryCount = existingPayment.RetryCount;
                                             unitOfWork.CustomerPayment.Update(customerPayment);
-                                            DataResult = false;
                                             totalRecordCount++;
                                         }
                                         // Each payment has one bill reference, found by CompanyId
@@ -2196,6 +2265,7 @@ namespace DraroTra.Utils
                                         }
                                         else
                                         {
+                                            billReference.Id = existingBillReference.Id;
                                             unitOfWork.BillReferences.Update(billReference);
                                         }
                                     }
@@ -2209,7 +2279,7 @@ namespace DraroTra.Utils
                                     SaveDayStatusValueInDatabase(unitOfWork, daystatusList, TextMessageHelper.CustomerPaymentSync, TextBody);
                                     // This grid and monitoring status is also sent once per page
                                     // and reflects DataResult as it stands after this page's
-                                    // payments.
+                                    // payments: an error once any payment so far was skipped.
                                     if (DataResult == false)
                                     {
                                         SendStatusToDataGridViewAndNewRelic(company.CompanyName, "Customer Payment Sync", true, TextMessageHelper.ApiSyncToDbSyncWithoutError, false);
@@ -2409,11 +2479,10 @@ namespace DraroTra.Utils
                                             var objFromOrderList = uow.CustomerOrder.GetList().Where(x => x.OrderId == orderId && x.TallyCompanyId == tallyCompanyId).FirstOrDefault();
                                             CustomerOrder saveOrderObj = objFromOrderList;
 
-                                            // The record found above is discarded and a new
-                                            // instance is always built, so Update receives an
-                                            // unloaded object carrying only the fields set below;
-                                            // the lookup decides only between Add and Update.
-                                            saveOrderObj = new CustomerOrder();
+                                            // A stored order is updated in place, so it keeps its
+                                            // key, its voucher and its posting and confirmation
+                                            // state; only a new order gets the defaults below.
+                                            saveOrderObj = objFromOrderList ?? new CustomerOrder();
 
                                             saveOrderObj.ElmerenOrderId = sid;
                                             saveOrderObj.OrderId = orderId;
@@ -2435,31 +2504,26 @@ namespace DraroTra.Utils
                                             saveOrderObj.ShipToAddress3 = shipToAddress3;
                                             saveOrderObj.ShipToState = shipToState;
                                             saveOrderObj.ShipToGstin = shipToGstin;
-                                            saveOrderObj.ImportedOn = DateTime.Now;
-                                            saveOrderObj.IsConfirmed = false;
-                                            saveOrderObj.IsPosted = false;
-                                            // A fixed early date marks the order as not yet
-                                            // posted, together with IsPosted false and a zero
-                                            // retry count.
-                                            saveOrderObj.PostedOn = new DateTime(2000, 1, 1);
-                                            saveOrderObj.RetryCount = decimal.Zero;
+                                            if (objFromOrderList == null)
+                                            {
+                                                saveOrderObj.ImportedOn = DateTime.Now;
+                                                saveOrderObj.IsConfirmed = false;
+                                                saveOrderObj.IsPosted = false;
+                                                // A fixed early date marks the order as not yet
+                                                // posted, together with IsPosted false and a zero
+                                                // retry count.
+                                                saveOrderObj.PostedOn = new DateTime(2000, 1, 1);
+                                                saveOrderObj.RetryCount = decimal.Zero;
+                                            }
 
                                             if (objFromOrderList == null)
                                             {
                                                 uow.CustomerOrder.Add(saveOrderObj);
-                                                // A saved order resets isSyncError, so a missing
-                                                // customer earlier in the same run no longer
-                                                // produces the error status below unless another one
-                                                // follows.
-                                                isSyncError = false;
                                                 orderCount = orderCount + 1;
                                             }
                                             else
                                             {
                                                 uow.CustomerOrder.Update(saveOrderObj);
-                                                // Same reset as the Add branch: the flag reflects
-                                                // only failures after the last saved order.
-                                                isSyncError = false;
                                                 orderCount = orderCount + 1;
                                             }
 
@@ -2490,10 +2554,9 @@ namespace DraroTra.Utils
 
                                                 CustomerOrderItemLines obj = orderItemObjFromOrderList;
 
-                                                // As with the order header, the found item line is
-                                                // replaced by a new instance, so the lookup result
-                                                // only selects Add or Update.
-                                                obj = new CustomerOrderItemLines();
+                                                // As with the order header, a stored item line is
+                                                // updated in place and keeps its key.
+                                                obj = orderItemObjFromOrderList ?? new CustomerOrderItemLines();
 
                                                 obj.ItemId = itemId;
                                                 obj.OrderId = orderId;
