@@ -2321,8 +2321,8 @@ namespace DraroTra.Import
                         // BaseCurrencyAmount is a decimal that defaults to 0, so it is never null.
                         decimal closingBalance = TallyUtil.ReadAmount(outstanding, "CLOSINGBALANCE").BaseCurrencyAmount;
 
-                        //If existing record of the given customer id found,then clear it
-                        foreach (CustomerOutstanding item in uow.CustomerOutstanding.GetList().Where(gp => gp.CompanyId == company.Guid && gp.CustomerId == customerId))
+                        //If existing record of the given customer id found for today,then clear it
+                        foreach (CustomerOutstanding item in uow.CustomerOutstanding.GetList().Where(gp => gp.Timestamp.Date == outstandingDate.Date && gp.CompanyId == company.Guid && gp.CustomerId == customerId))
                         {
                             uow.CustomerOutstanding.Delete(item.Id);
                         }
