@@ -121,7 +121,7 @@ namespace StandIns
         {
             if (body.Trim().Length == 0) return "<RESPONSE>TallyPrime Server is Running</RESPONSE>";
             XDocument req;
-            try { req = XDocument.Parse(Regex.Replace(body, @"<\s+", "<")); } // "< OBJECT" occurs in 003's requests
+            try { req = XDocument.Parse(body); }
             catch (Exception) { return "<RESPONSE>Unknown Request, cannot be processed</RESPONSE>"; }
             foreach (XElement leaf in req.Descendants().Where(e => !e.HasElements)) leaf.Value = leaf.Value.Trim();
 
