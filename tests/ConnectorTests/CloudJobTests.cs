@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -224,18 +225,36 @@ namespace ConnectorTests
                 Assert.Contains(rows, x => x[1] == "Demo Traders" && x[3] == "False" && x[4].StartsWith("Tally is running in education mode"));
                 Assert.Contains(rows, x => x[2] == "Customer Post" && x[3] == "True");
 
-                var messages = ProgramFixture.AnsweringMessageBoxes(() => Click(log, "btnExport_Click"), dialog: x =>
+                Action<Form> saveAs = x =>
                 {
                     if (x.GetType().Name != "DialogForm")
                         return;
                     var save = (SaveFileDialog)x.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(x);
+                    // The user's yes to "overwrite it?", whose box, opened inside this handler, no tick would answer.
+                    save.OverwritePrompt = false;
                     ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(save)).Text = csv;
                     ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(save)).PerformClick();
-                });
+                };
+                var messages = ProgramFixture.AnsweringMessageBoxes(() => Click(log, "btnExport_Click"), dialog: saveAs);
                 Assert.Equal(new[] { "Data exported successfully to - " + csv }, messages);
-                Assert.Equal(new[] { "Time,Company,Process,Success,Message," }.Concat(rows.Select(x => string.Join(",", x.Select(c => c.Replace(",", " "))) + ",")), File.ReadAllLines(csv));
-                log.Invoke((Action)(() => Click(log, "btnClose_Click")));
-                File.Delete(csv);
+                var exported = new[] { "Time,Company,Process,Success,Message," }.Concat(rows.Select(x => string.Join(",", x.Select(c => c.Replace(",", " "))) + ",")).ToArray();
+                Assert.Equal(exported, File.ReadAllLines(csv));
+
+                // An existing file that may not be deleted is reported and left as it was. (The tests run as root, for
+                // whom only an immutable file is one: a read-only one is deleted all the same.)
+                Process.Start(new ProcessStartInfo("chattr", "+i " + csv) { UseShellExecute = false }).WaitForExit();
+                try
+                {
+                    messages = ProgramFixture.AnsweringMessageBoxes(() => Click(log, "btnExport_Click"), dialog: saveAs);
+                    Assert.StartsWith("It wasn't possible to write the data to the disk.", Assert.Single(messages));
+                    Assert.Equal(exported, File.ReadAllLines(csv));
+                }
+                finally
+                {
+                    Process.Start(new ProcessStartInfo("chattr", "-i " + csv) { UseShellExecute = false }).WaitForExit();
+                    log.Invoke((Action)(() => Click(log, "btnClose_Click")));
+                    File.Delete(csv);
+                }
                 form.Close();
             }
         }

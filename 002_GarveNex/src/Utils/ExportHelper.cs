@@ -32,7 +32,7 @@ namespace GarveNex.Utils
                     {
                         File.Delete(sfd.FileName);
                     }
-                    catch (IOException ex)
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                     {
                         error = true;
                         MessagePopup.ShowError("It wasn't possible to write the data to the disk. Becuase " + ex.Message);
