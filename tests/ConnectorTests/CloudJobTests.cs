@@ -11,6 +11,7 @@ using DraroTra.Common;
 using GarveNex;
 using GarveNex.Controls;
 using GarveNex.Forms;
+using GarveNex.Utils;
 using Newtonsoft.Json.Linq;
 using OrchidDALBase;
 using PriroLio.Models;
@@ -103,6 +104,12 @@ namespace ConnectorTests
                     Assert.Equal(Session.Token, login.Token);
                 }
             }
+
+            // The sign-in check sends a password outside ASCII as it is, and gives each connection back: the checks
+            // after it get through (no more than two connections to one server are open at a time).
+            Assert.True(ConnectionCheckHelper.GetToken("lager@example.com", "gr\u00fcn789", Session.BaseUrl + "login"));
+            for (var i = 0; i < 2; i++)
+                Assert.True(ConnectionCheckHelper.GetToken(User, Password, Session.BaseUrl + "login"));
         }
 
         [Fact]

@@ -249,10 +249,9 @@ namespace GarveNex.Utils
 
                 _logger.Info("Converting JSON-body into byte array");
                 _logger.Info("");
-                // ASCII replaces non-ASCII characters with '?', so a user name or password outside
-                // ASCII is sent altered. The byte count gives ContentLength, so both must use the
-                // same encoding.
-                byte[] JsonBytes = Encoding.ASCII.GetBytes(jsonBody);
+                // UTF-8, so a user name or password outside ASCII is sent as it is. The byte count
+                // gives ContentLength, so both must use the same encoding.
+                byte[] JsonBytes = Encoding.UTF8.GetBytes(jsonBody);
                 _logger.Info("Converted byte array : " + JsonBytes?.ToString());
                 _logger.Info("");
 
@@ -296,7 +295,11 @@ namespace GarveNex.Utils
 
                 _logger.Info("Reading the response stream");
                 _logger.Info("");
-                var response = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd().Trim();
+                string response;
+                using (var reader = new StreamReader(httpResponse.GetResponseStream()))
+                {
+                    response = reader.ReadToEnd().Trim();
+                }
                 _logger.Info("Response content : " + (isToken ? "[hidden]" : response));
                 _logger.Info("");
                 apiResponse.Response = response;
@@ -321,6 +324,7 @@ namespace GarveNex.Utils
                 _logger.Fatal("");
                 _logger.Fatal("The inner exception of the web exception is : " + webException.InnerException?.ToString());
                 _logger.Fatal("");
+                webException.Response?.Close();
 
                 // The error message is appended to, not replacing, any earlier response text on
                 // the shared call record.
@@ -359,6 +363,10 @@ namespace GarveNex.Utils
                 return apiResponse;
             }
             #endregion
+            finally
+            {
+                httpResponse?.Close();
+            }
 
             return apiResponse;
         }
