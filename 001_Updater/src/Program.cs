@@ -12,8 +12,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Ionic.Zip;
-using System.Security.AccessControl;
-using System.Security.Principal;
 using System.Net.Http;
 
 namespace Updater
@@ -379,23 +377,13 @@ namespace Updater
         {
             try
             {
-                DirectorySecurity ds;
-
-                SecurityIdentifier sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-
                 if (!Directory.Exists(ConfigurationPath))
                 {
                     if (allUsers)
                     {
-                        DirectoryInfo di = System.IO.Directory.CreateDirectory(ConfigurationPath);
-                        ds = di.GetAccessControl();
-                        FileSystemAccessRule fsa = new FileSystemAccessRule(sid, FileSystemRights.FullControl,
-                                                                            InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
-                                                                            PropagationFlags.None,
-                                                                            AccessControlType.Allow);
-                        bool isModified;
-                        ds.ModifyAccessRule(AccessControlModification.Add, fsa, out isModified);
-                        di.SetAccessControl(ds);
+                        // The folder keeps the rights it inherits from the application folder: its files are copied
+                        // back there and run, so no one is granted more on it.
+                        System.IO.Directory.CreateDirectory(ConfigurationPath);
                     }
                 }
             }
