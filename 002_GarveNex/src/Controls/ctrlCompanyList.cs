@@ -312,8 +312,7 @@ namespace GarveNex.Controls
                         Cursor.Current = Cursors.Default;
                     }
 
-                    // The date dialog is closed and disposed only when it returns OK. Any other
-                    // result leaves it to be collected.
+                    // The date dialog is closed and disposed whatever it returns.
                     frmCompanySyncDate frm = new frmCompanySyncDate();
                     frm.ShowDialog();
                     if (frm.DialogResult == DialogResult.OK)
@@ -346,9 +345,9 @@ namespace GarveNex.Controls
                             thread.SetApartmentState(ApartmentState.STA);
                             thread.Start();
                         }
-                        frm.Close();
-                        frm.Dispose();
                     }
+                    frm.Close();
+                    frm.Dispose();
                 }
             }
             catch (Exception ex)
