@@ -186,7 +186,9 @@ namespace GarveNex.Controls
                     // hidden again once it answers.
                     linkLabelGoToSettings.Visible = false;
                     linkLabelHelpDocument.Visible = false;
+                    var oldImage = pictureBoxTally.Image;
                     pictureBoxTally.Image = Image.FromFile(connectedImagePath);
+                    oldImage?.Dispose();
                 }
                 else
                 {
@@ -194,7 +196,9 @@ namespace GarveNex.Controls
                     lblTallyConnectivity.ForeColor = Color.DarkRed;
                     linkLabelGoToSettings.Visible = true;
                     linkLabelHelpDocument.Visible = true;
+                    var oldImage = pictureBoxTally.Image;
                     pictureBoxTally.Image = Image.FromFile(errorImagePath);
+                    oldImage?.Dispose();
                 }
             }
             catch (Exception ex)
@@ -213,13 +217,17 @@ namespace GarveNex.Controls
                 {
                     lblElmeRenConnectivity.Text = "Connected";
                     lblElmeRenConnectivity.ForeColor = Color.DarkOliveGreen;
+                    var oldImage = pictureBoxElmeren.Image;
                     pictureBoxElmeren.Image = Image.FromFile(connectedImagePath);
+                    oldImage?.Dispose();
                 }
                 else
                 {
                     lblElmeRenConnectivity.Text = "Error";
                     lblElmeRenConnectivity.ForeColor = Color.DarkRed;
+                    var oldImage = pictureBoxElmeren.Image;
                     pictureBoxElmeren.Image = Image.FromFile(errorImagePath);
+                    oldImage?.Dispose();
                 }
             }
             catch (Exception ex)
