@@ -83,6 +83,7 @@ namespace GarveNex.Utils
 
                 }
             }
+            sfd.Dispose();
         }
     }
 }
