@@ -260,10 +260,9 @@ namespace GarveNex.Controls
                             }
                         }
                     }
-                    // This runs whether or not GetSettings succeeded, so the machine name is
-                    // stored after the first load with a login. Because of that, the settings
-                    // request above is made only while the name is still blank.
-                    if (login != null && (string.IsNullOrEmpty(login.MachineName) || string.IsNullOrWhiteSpace(login.MachineName)))
+                    // The machine name is stored only once GetSettings has succeeded, so the
+                    // settings request above is made again on later loads until it does.
+                    if (booGetReponse && login != null && (string.IsNullOrEmpty(login.MachineName) || string.IsNullOrWhiteSpace(login.MachineName)))
                     {
                         var _machineNamr = Environment.MachineName.ToString().ToLower();
                         login.MachineName = _machineNamr;
