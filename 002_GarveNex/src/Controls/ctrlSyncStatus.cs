@@ -84,14 +84,17 @@ namespace GarveNex.Controls
             this.lblSalesInvoicesStatus.Visible = false;
             this.lblSalesOrdersStatus.Visible = false;
             this.lblSKUsStatus.Visible = false;
+            this.lblStocksStatus.Visible = false;
             this.lblSalesOrdersError.Visible = false;
             this.lblOutstandingsError.Visible = false;
             this.lblSalesInvoicesError.Visible = false;
             this.lblSKUsError.Visible = false;
+            this.lblStocksError.Visible = false;
             this.linkViewLogForOutstandings.Visible = false;
             this.linkViewLogForSalesInvoices.Visible = false;
             this.linkViewLogForSalesOrders.Visible = false;
             this.linkViewLogForSKUs.Visible = false;
+            this.linkViewLogForStocks.Visible = false;
         }
 
         private void ctrlSyncStatus_Load(object sender, EventArgs e)
