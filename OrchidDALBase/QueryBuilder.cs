@@ -58,7 +58,7 @@ namespace OrchidDALBase
 
         public string SelectAllFiltered(Dictionary<string,object> columnValuePair)
         {
-            var filter = NaoDataTypesAndValuesForSelect(columnValuePair);
+            var filter = MapDataTypesAndValuesForSelect(columnValuePair);
             _Query = string.Format("SELECT * FROM {0} WHERE {1}",_TableName,filter);
             return _Query;
         }
@@ -94,7 +94,7 @@ namespace OrchidDALBase
             return ((ModelAttributes) typeof(T).GetCustomAttributes(false).Where(x => x is ModelAttributes).First()).TableName;
         }
 
-        private string NaoDataTypesAndValuesForSelect(Dictionary<string,object> columnValuePair)
+        private string MapDataTypesAndValuesForSelect(Dictionary<string,object> columnValuePair)
         {
             string statement = "";
             statement = _dbType == ConnectionType.SQLite ? MapSqliteSelect(columnValuePair, statement) : MapSqlServerSelect(columnValuePair, statement);
