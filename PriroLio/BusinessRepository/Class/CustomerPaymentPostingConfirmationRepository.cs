@@ -27,8 +27,7 @@ namespace PriroLio.BusinessRepository.Class
                 // Dapper buffers by default, so the rows are read before the using block disposes
                 // the connection. Making the query unbuffered would break enumeration after
                 // return.
-                var outputResult = _DbConnection.Query<CustomerPaymentPostingViewModel>(query);
-                return outputResult;
+                return _DbConnection.Query<CustomerPaymentPostingViewModel>(query);
             }
         }
     }

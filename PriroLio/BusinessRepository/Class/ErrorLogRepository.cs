@@ -25,8 +25,7 @@ namespace PriroLio.BusinessRepository.Class
                 var query = QueryHelper.GetErrorLogTop100DataQuery();
                 // A buffered Dapper query, so the results stay valid after the connection is
                 // disposed.
-                var outputResult = _DbConnection.Query<ErrorLogViewModel>(query);
-                return outputResult;
+                return _DbConnection.Query<ErrorLogViewModel>(query);
             }
         }
 
@@ -38,8 +37,7 @@ namespace PriroLio.BusinessRepository.Class
             using (_DbConnection = CreateConnection())
             {
                 var query = QueryHelper.GetErrorLogFullDataQuery();
-                var outputResult = _DbConnection.Query<ErrorLogViewModel>(query);
-                return outputResult;
+                return _DbConnection.Query<ErrorLogViewModel>(query);
             }
         }
     }
