@@ -28,11 +28,11 @@ namespace RollbackUpdater
                 var path = System.IO.Path.Combine(Application.StartupPath, exeName);
                 // The quotes keep the two-word value as one argument, so the updater sees four
                 // space-separated arguments in this order.
-                var companyName = "\"Not logged in\"";
+                var userName = "\"Not logged in\"";
                 var updateURL = "DummyURL";
                 var version = "DummyVersion";
                 var sourceMode = TextMessageHelper.ROLLBACK;
-                var argu = updateURL + " " + companyName + " " + sourceMode + " " + version;
+                var argu = updateURL + " " + userName + " " + sourceMode + " " + version;
                 // UseShellExecute must be true for the "runas" verb to raise the elevation prompt.
                 var process = new Process { StartInfo = { FileName = path, Arguments = argu, UseShellExecute = true, Verb = "runas" } };
                 process.Start();
