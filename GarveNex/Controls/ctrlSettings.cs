@@ -27,20 +27,20 @@ namespace GarveNex.Controls
 
             using (var unitOfWork = new UnitOfWork(DraroTra.Common.Session.ConnectionString, ConnectionType.SQLite))
             {
-                var person = unitOfWork.Settings.GetList().Where(x => x.Key == "VERSION_NUMBER").FirstOrDefault();
-                if (person == null)
+                var versionNumber = unitOfWork.Settings.GetList().Where(x => x.Key == "VERSION_NUMBER").FirstOrDefault();
+                if (versionNumber == null)
                 {
-                    person = new PriroLio.Models.Settings();
-                    person.Key = "VERSION_NUMBER";
-                    person.Value = DraroTra.Common.Session.VersionNo;
+                    versionNumber = new PriroLio.Models.Settings();
+                    versionNumber.Key = "VERSION_NUMBER";
+                    versionNumber.Value = DraroTra.Common.Session.VersionNo;
 
-                    unitOfWork.Settings.Add(person);
+                    unitOfWork.Settings.Add(versionNumber);
                 }
                 else
                 {
-                    person.Value = DraroTra.Common.Session.VersionNo;
+                    versionNumber.Value = DraroTra.Common.Session.VersionNo;
 
-                    unitOfWork.Settings.Update(person);
+                    unitOfWork.Settings.Update(versionNumber);
                 }
             }
         }
