@@ -228,24 +228,24 @@ namespace BraraTra
             Type mapType = mapping.ClassType;
             // XmlCollectionName is a slash-separated element path; for example "A.LIST/B" gives
             // wrapper "A.LIST" and leaf "B".
-            string[] ramD = mapString.Split('/');
+            string[] pathParts = mapString.Split('/');
 
             // For string items the path is built once and all but the last segment form a shared
             // wrapper; each string then gets its own leaf element, so "A.LIST/B" with two strings
             // yields one A.LIST holding two B elements.
             if (type == typeof(string))
             {
-                XmlNode start = parentNode.AppendChild(envelope.CreateElement(ramD[0]));
+                XmlNode start = parentNode.AppendChild(envelope.CreateElement(pathParts[0]));
                 // With a single-segment path the wrapper itself is also used as the leaf name, so
                 // each string becomes a child element of the same name.
-                for (int i = 1; i < ramD.Length - 1; i++)
+                for (int i = 1; i < pathParts.Length - 1; i++)
                 {
-                    start = start.AppendChild(envelope.CreateElement(ramD[i]));
+                    start = start.AppendChild(envelope.CreateElement(pathParts[i]));
                 }
                 foreach (var listValue in listValues)
                 {
 
-                    XmlNode specificNode = start.AppendChild(envelope.CreateElement(ramD[ramD.Length - 1]));
+                    XmlNode specificNode = start.AppendChild(envelope.CreateElement(pathParts[pathParts.Length - 1]));
 
                     if (listValue == null)
                     {
@@ -267,10 +267,10 @@ namespace BraraTra
                 // properties are written into the deepest element, recursing for nested lists.
                 foreach (var listValue in listValues)
                 {
-                    XmlNode start = parentNode.AppendChild(envelope.CreateElement(ramD[0]));
-                    for (int i = 1; i < ramD.Length; i++)
+                    XmlNode start = parentNode.AppendChild(envelope.CreateElement(pathParts[0]));
+                    for (int i = 1; i < pathParts.Length; i++)
                     {
-                        start = start.AppendChild(envelope.CreateElement(ramD[i]));
+                        start = start.AppendChild(envelope.CreateElement(pathParts[i]));
                     }
 
 
