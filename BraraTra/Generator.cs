@@ -83,9 +83,9 @@ namespace BraraTra
 
             // Every public property is read, including NAME itself, so NAME appears both as the
             // attribute and as a child element.
-            PropertyInfo[] voucherFields = masterType.GetProperties();
+            PropertyInfo[] masterFields = masterType.GetProperties();
             // Getting the Name property.
-            PropertyInfo nameField = voucherFields.First<PropertyInfo>(pi => pi.Name == "NAME");
+            PropertyInfo nameField = masterFields.First<PropertyInfo>(pi => pi.Name == "NAME");
 
             XmlElement masterNode;
             // First throws when no property is called NAME, so this check never sees null and the
@@ -103,7 +103,7 @@ namespace BraraTra
                 throw new Exception("Add master: Name is not defined for master " + masterName);
             }
 
-            foreach (PropertyInfo field in voucherFields)
+            foreach (PropertyInfo field in masterFields)
             {
                 object value = field.GetValue(master, null);
                 // Null properties are left out entirely rather than written as empty elements.
