@@ -341,9 +341,7 @@ namespace BraraTra
             }
             else if (field.PropertyType == typeof(TallyAmount))
             {
-                string innerText = ProcessTallyAmount(value);
-
-                node.InnerText = innerText;
+                node.InnerText = ProcessTallyAmount(value);
             }
             else if (field.PropertyType == typeof(TallyQuantity))
             {

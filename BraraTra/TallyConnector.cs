@@ -29,8 +29,7 @@ namespace BraraTra
                 httpRequest.Accept = "application/xml";
                 httpRequest.Method = "POST";
 
-                string reqstr = RequestXML;
-                byte[] requestBytes = Encoding.Unicode.GetBytes(reqstr);
+                byte[] requestBytes = Encoding.Unicode.GetBytes(RequestXML);
                 httpRequest.ContentLength = requestBytes.Length;
                 Stream requestStream = httpRequest.GetRequestStream();
                 requestStream.Write(requestBytes, 0, requestBytes.Length);
