@@ -186,7 +186,7 @@ namespace BraraTra
         #endregion
 
         #region Masters
-        internal static string GetMasters(string str_CompanyID, string importType)
+        internal static string GetMasters(string companyName, string importType)
         {
             string strXMLData;
 
@@ -201,7 +201,7 @@ namespace BraraTra
                         "   <BODY>" +
                         "       <DESC>" +
                         "           <STATICVARIABLES>" +
-                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(str_CompanyID) + "</SVCURRENTCOMPANY>" +
+                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(companyName) + "</SVCURRENTCOMPANY>" +
                         "               <AccountType>" + importType + "</AccountType>" +
                         "               <SVEXPORTFORMAT>$$Sysname:XML</SVEXPORTFORMAT>" +
                         "           </STATICVARIABLES>" +
@@ -212,7 +212,7 @@ namespace BraraTra
             return XMLRequest(strXMLData);
         }
 
-        internal static string GetMasters(string str_CompanyID, string importType, long alterID)
+        internal static string GetMasters(string companyName, string importType, long alterID)
         {
             string strXMLData;
 
@@ -227,7 +227,7 @@ namespace BraraTra
                         "   <BODY>" +
                         "       <DESC>" +
                         "           <STATICVARIABLES>" +
-                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(str_CompanyID) + "</SVCURRENTCOMPANY>" +
+                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(companyName) + "</SVCURRENTCOMPANY>" +
                         "               <AccountType>" + importType + "</AccountType>" +
                         "               <SVALTERID>" + alterID + "</SVALTERID>" +
                         "               <SVEXPORTFORMAT>$$Sysname:XML</SVEXPORTFORMAT>" +
