@@ -83,9 +83,9 @@ namespace BraraTra
 
             // Every public property is read, including NAME itself, so NAME appears both as the
             // attribute and as a child element.
-            PropertyInfo[] voucherFields = masterType.GetProperties();
+            PropertyInfo[] masterFields = masterType.GetProperties();
             // Getting the Name property.
-            PropertyInfo nameField = voucherFields.First<PropertyInfo>(pi => pi.Name == "NAME");
+            PropertyInfo nameField = masterFields.First<PropertyInfo>(pi => pi.Name == "NAME");
 
             XmlElement masterNode;
             // First throws when no property is called NAME, so this check never sees null and the
@@ -103,7 +103,7 @@ namespace BraraTra
                 throw new Exception("Add master: Name is not defined for master " + masterName);
             }
 
-            foreach (PropertyInfo field in voucherFields)
+            foreach (PropertyInfo field in masterFields)
             {
                 object value = field.GetValue(master, null);
                 // Null properties are left out entirely rather than written as empty elements.
@@ -228,24 +228,24 @@ namespace BraraTra
             Type mapType = mapping.ClassType;
             // XmlCollectionName is a slash-separated element path; for example "A.LIST/B" gives
             // wrapper "A.LIST" and leaf "B".
-            string[] ramD = mapString.Split('/');
+            string[] pathParts = mapString.Split('/');
 
             // For string items the path is built once and all but the last segment form a shared
             // wrapper; each string then gets its own leaf element, so "A.LIST/B" with two strings
             // yields one A.LIST holding two B elements.
             if (type == typeof(string))
             {
-                XmlNode start = parentNode.AppendChild(envelope.CreateElement(ramD[0]));
+                XmlNode start = parentNode.AppendChild(envelope.CreateElement(pathParts[0]));
                 // With a single-segment path the wrapper itself is also used as the leaf name, so
                 // each string becomes a child element of the same name.
-                for (int i = 1; i < ramD.Length - 1; i++)
+                for (int i = 1; i < pathParts.Length - 1; i++)
                 {
-                    start = start.AppendChild(envelope.CreateElement(ramD[i]));
+                    start = start.AppendChild(envelope.CreateElement(pathParts[i]));
                 }
                 foreach (var listValue in listValues)
                 {
 
-                    XmlNode specificNode = start.AppendChild(envelope.CreateElement(ramD[ramD.Length - 1]));
+                    XmlNode specificNode = start.AppendChild(envelope.CreateElement(pathParts[pathParts.Length - 1]));
 
                     if (listValue == null)
                     {
@@ -267,10 +267,10 @@ namespace BraraTra
                 // properties are written into the deepest element, recursing for nested lists.
                 foreach (var listValue in listValues)
                 {
-                    XmlNode start = parentNode.AppendChild(envelope.CreateElement(ramD[0]));
-                    for (int i = 1; i < ramD.Length; i++)
+                    XmlNode start = parentNode.AppendChild(envelope.CreateElement(pathParts[0]));
+                    for (int i = 1; i < pathParts.Length; i++)
                     {
-                        start = start.AppendChild(envelope.CreateElement(ramD[i]));
+                        start = start.AppendChild(envelope.CreateElement(pathParts[i]));
                     }
 
 
@@ -341,9 +341,7 @@ namespace BraraTra
             }
             else if (field.PropertyType == typeof(TallyAmount))
             {
-                string innerText = ProcessTallyAmount(value);
-
-                node.InnerText = innerText;
+                node.InnerText = ProcessTallyAmount(value);
             }
             else if (field.PropertyType == typeof(TallyQuantity))
             {

@@ -29,8 +29,7 @@ namespace BraraTra
                 httpRequest.Accept = "application/xml";
                 httpRequest.Method = "POST";
 
-                string reqstr = RequestXML;
-                byte[] requestBytes = Encoding.Unicode.GetBytes(reqstr);
+                byte[] requestBytes = Encoding.Unicode.GetBytes(RequestXML);
                 httpRequest.ContentLength = requestBytes.Length;
                 Stream requestStream = httpRequest.GetRequestStream();
                 requestStream.Write(requestBytes, 0, requestBytes.Length);
@@ -187,7 +186,7 @@ namespace BraraTra
         #endregion
 
         #region Masters
-        internal static string GetMasters(string str_CompanyID, string importType)
+        internal static string GetMasters(string companyName, string importType)
         {
             string strXMLData;
 
@@ -202,7 +201,7 @@ namespace BraraTra
                         "   <BODY>" +
                         "       <DESC>" +
                         "           <STATICVARIABLES>" +
-                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(str_CompanyID) + "</SVCURRENTCOMPANY>" +
+                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(companyName) + "</SVCURRENTCOMPANY>" +
                         "               <AccountType>" + importType + "</AccountType>" +
                         "               <SVEXPORTFORMAT>$$Sysname:XML</SVEXPORTFORMAT>" +
                         "           </STATICVARIABLES>" +
@@ -213,7 +212,7 @@ namespace BraraTra
             return XMLRequest(strXMLData);
         }
 
-        internal static string GetMasters(string str_CompanyID, string importType, long alterID)
+        internal static string GetMasters(string companyName, string importType, long alterID)
         {
             string strXMLData;
 
@@ -228,7 +227,7 @@ namespace BraraTra
                         "   <BODY>" +
                         "       <DESC>" +
                         "           <STATICVARIABLES>" +
-                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(str_CompanyID) + "</SVCURRENTCOMPANY>" +
+                        "               <SVCURRENTCOMPANY>" + SecurityElement.Escape(companyName) + "</SVCURRENTCOMPANY>" +
                         "               <AccountType>" + importType + "</AccountType>" +
                         "               <SVALTERID>" + alterID + "</SVALTERID>" +
                         "               <SVEXPORTFORMAT>$$Sysname:XML</SVEXPORTFORMAT>" +
