@@ -926,12 +926,12 @@ namespace DraroTra.Import
                     {
                         if (customersList.Count() > 0)
                         {
-                            DataDB db6 = new DataDB(ConnectionType.SQLite, Session.ConnectionString, 6000);
+                            DataDB db = new DataDB(ConnectionType.SQLite, Session.ConnectionString, 6000);
                             // Single quotes are doubled so the GUID text is a valid SQL string
                             // literal. On a resync this zeroes every stored AlterId for the
                             // company, but maxAlterId stays 0 regardless.
                             string query = String.Format("UPDATE Customers SET AlterId = 0 WHERE CompanyId = '{0}';", ("" + company.Guid).Replace("'", "''"));
-                            db6.ReturnDataTable(query);
+                            db.ReturnDataTable(query);
                         }
                     }
                     else
