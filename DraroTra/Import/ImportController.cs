@@ -1913,8 +1913,8 @@ namespace DraroTra.Import
                             var salesInvoiceWithNoItem = unitOfWork.SalesInvoice.GetList().Where(p => p.SalesInvoiceId == salesInvoiceId).FirstOrDefault();
                             if (salesInvoiceWithNoItem != null)
                             {
-                                var chargesTotal = unitOfWork.SalesInvoiceItemLines.GetList().Where(p => p.InvoiceId == salesInvoiceId).FirstOrDefault();
-                                if (chargesTotal == null)
+                                var firstItemLine = unitOfWork.SalesInvoiceItemLines.GetList().Where(p => p.InvoiceId == salesInvoiceId).FirstOrDefault();
+                                if (firstItemLine == null)
                                 {
                                     //SalesInvoice added with no item present.
                                     foreach (var taxAndCharges in unitOfWork.TaxAndChargesLines.GetList().Where(p => p.SalesInvoiceId == salesInvoiceId).ToList())
