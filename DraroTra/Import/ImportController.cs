@@ -2076,11 +2076,11 @@ namespace DraroTra.Import
                 }
                 // The same startDate and endDate go to Tally, so its voucher set covers the range
                 // the database list was filtered on.
-                string invoice = tally.GetInvoice(company.CompanyName, "GUID,ALTERID,MASTERID,REMOTEID,DATE,NARRATION,VOUCHERTYPENAME,\r\n            VOUCHERNUMBER,REFERENCE,REFERENCEDATE,PARTYLEDGERNAME,PARTYPINCODE,ISOPTIONAL,ISCANCELLED,\r\n            ISDELETED,EFFECTIVEDATE,ALTEREDON,STATENAME,COUNTRYOFRESIDENCE,PARTYGSTIN,CURRENCYNAME,CONSIGNEEGSTIN,\r\n            BASICSHIPDOCUMENTNO,BASICORDERREF,BASICSHIPVESSELNO,BASICDUEDATEOFPYMT,BASICBASEPARTYNAME,BASICBUYERNAME,\r\n            CONSIGNEEPINNUMBER,CONSIGNEESTATENAME,CONSIGNEECOUNTRYNAME,CONSIGNEEPINCODE,BUYERADDRESSTYPE,BASICBUYERADDRESS.*,\r\n            ADDRESS.*,BILLOFLADINGNO,PARTYADDRESSTYPE,BASICORDERTERMS.LIST,\r\n            PartyLedgerGuid,\r\n            INVOICEORDERLIST.LIST,\r\n            ALLINVENTORYENTRIES.StockItemGuid,\r\n            ALLLEDGERENTRIES.LEDGERNAME,\r\n            ALLLEDGERENTRIES.LedgerMasterID,\r\n            ALLLEDGERENTRIES.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.STOCKITEMNAME,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.StockItemGuid,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ACTUALQTY,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.RATE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.BATCHALLOCATIONS.*,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.DISCOUNT,\r\n            ALLLEDGERENTRIES.LedgerTaxType,ALLLEDGERENTRIES.LedgerTaxRate", startDate, endDate, -1);
-                invoice = tally.CleanInvalidXmlChars(invoice);
+                string invoiceXml = tally.GetInvoice(company.CompanyName, "GUID,ALTERID,MASTERID,REMOTEID,DATE,NARRATION,VOUCHERTYPENAME,\r\n            VOUCHERNUMBER,REFERENCE,REFERENCEDATE,PARTYLEDGERNAME,PARTYPINCODE,ISOPTIONAL,ISCANCELLED,\r\n            ISDELETED,EFFECTIVEDATE,ALTEREDON,STATENAME,COUNTRYOFRESIDENCE,PARTYGSTIN,CURRENCYNAME,CONSIGNEEGSTIN,\r\n            BASICSHIPDOCUMENTNO,BASICORDERREF,BASICSHIPVESSELNO,BASICDUEDATEOFPYMT,BASICBASEPARTYNAME,BASICBUYERNAME,\r\n            CONSIGNEEPINNUMBER,CONSIGNEESTATENAME,CONSIGNEECOUNTRYNAME,CONSIGNEEPINCODE,BUYERADDRESSTYPE,BASICBUYERADDRESS.*,\r\n            ADDRESS.*,BILLOFLADINGNO,PARTYADDRESSTYPE,BASICORDERTERMS.LIST,\r\n            PartyLedgerGuid,\r\n            INVOICEORDERLIST.LIST,\r\n            ALLINVENTORYENTRIES.StockItemGuid,\r\n            ALLLEDGERENTRIES.LEDGERNAME,\r\n            ALLLEDGERENTRIES.LedgerMasterID,\r\n            ALLLEDGERENTRIES.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.STOCKITEMNAME,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.StockItemGuid,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ACTUALQTY,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.RATE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.BATCHALLOCATIONS.*,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.DISCOUNT,\r\n            ALLLEDGERENTRIES.LedgerTaxType,ALLLEDGERENTRIES.LedgerTaxRate", startDate, endDate, -1);
+                invoiceXml = tally.CleanInvalidXmlChars(invoiceXml);
                 // This exact connectivity error text returns before any comparison. Without this,
                 // an empty GUID list would mark every invoice in the range as deleted.
-                if (invoice == "<ERROR>Unable to connect to the remote server</ERROR>")
+                if (invoiceXml == "<ERROR>Unable to connect to the remote server</ERROR>")
                 {
                     _logger.Error("Sync deletion for transactions is stopping due to Tally connectivity error");
                     _logger.Error("");
@@ -2088,19 +2088,19 @@ namespace DraroTra.Import
                 }
                 // Any other error or unknown request response also returns early, so a failed
                 // fetch never marks an invoice deleted.
-                if (invoice.Contains("<ERROR>") || invoice.ToLower().Contains("unknown request"))
+                if (invoiceXml.Contains("<ERROR>") || invoiceXml.ToLower().Contains("unknown request"))
                 {
                     _logger.Error("Response from tally:");
-                    _logger.Error(invoice);
+                    _logger.Error(invoiceXml);
                     _logger.Error(" ");
                     _logger.Error("ERROR in connecting with Tally to retrieve transaction list");
                     _logger.Error(" ");
                     return;
                 }
-                _httpLogger.Trace("Sales Invoice xml -\n" + invoice);
+                _httpLogger.Trace("Sales Invoice xml -\n" + invoiceXml);
                 _httpLogger.Trace("");
                 XmlDocument document = new XmlDocument();
-                using (TextReader reader = new StringReader(invoice))
+                using (TextReader reader = new StringReader(invoiceXml))
                 {
                     // Namespace processing is off so prefixed tag names in Tally's output still
                     // load. A null resolver stops external entities and DTDs from being fetched.
@@ -2119,41 +2119,41 @@ namespace DraroTra.Import
                     string text = TallyUtil.ReadString(node, "GUID");
                     guids.Add(text);
                 }
-                foreach (SalesInvoice invoice2 in list)
+                foreach (SalesInvoice invoice in list)
                 {
                     // A GUID missing from the response means deleted. The match is an exact,
                     // case-sensitive string comparison against SalesInvoiceId.
-                    if (!guids.Contains(invoice2.SalesInvoiceId))
+                    if (!guids.Contains(invoice.SalesInvoiceId))
                     {
                         // IsPosted is cleared along with setting IsDeleted, so the invoice counts
                         // as not posted after the deletion.
-                        invoice2.IsDeleted = true;
-                        invoice2.IsPosted = false;
-                        _logger.Debug("ImportWorker|" + Common.Session.UserName + "|Sales Invoice No. : " + invoice2.SalesInvoiceNo + " is marked deleted as not found in tally for Company: " + company.CompanyName + "^");
+                        invoice.IsDeleted = true;
+                        invoice.IsPosted = false;
+                        _logger.Debug("ImportWorker|" + Common.Session.UserName + "|Sales Invoice No. : " + invoice.SalesInvoiceNo + " is marked deleted as not found in tally for Company: " + company.CompanyName + "^");
                         _logger.Debug("ImportWorker|" + Common.Session.UserName + "|^");
                         // Lines are matched by company GUID and the invoice's SalesInvoiceId,
                         // which is the same value compared against Tally's GUIDs.
-                        foreach (SalesInvoiceItemLines item in uow.SalesInvoiceItemLines.GetList().Where(gj => gj.CompanyId == company.Guid && gj.InvoiceId == invoice2.SalesInvoiceId).ToList())
+                        foreach (SalesInvoiceItemLines item in uow.SalesInvoiceItemLines.GetList().Where(gj => gj.CompanyId == company.Guid && gj.InvoiceId == invoice.SalesInvoiceId).ToList())
                         {
                             item.IsDeleted = true;
                             uow.SalesInvoiceItemLines.Update(item);
                         }
-                        foreach (TaxAndChargesLines item2 in uow.TaxAndChargesLines.GetList().Where(gk => gk.CompanyId == company.Guid && gk.SalesInvoiceId == invoice2.SalesInvoiceId).ToList())
+                        foreach (TaxAndChargesLines chargeLine in uow.TaxAndChargesLines.GetList().Where(gk => gk.CompanyId == company.Guid && gk.SalesInvoiceId == invoice.SalesInvoiceId).ToList())
                         {
-                            item2.IsDeleted = true;
-                            uow.TaxAndChargesLines.Update(item2);
+                            chargeLine.IsDeleted = true;
+                            uow.TaxAndChargesLines.Update(chargeLine);
                         }
-                        uow.SalesInvoice.Update(invoice2);
+                        uow.SalesInvoice.Update(invoice);
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 // Errors whose message contains "SQL logic error" are logged and swallowed. Every
                 // other exception, including the Tally state checks above, goes to the caller.
-                if (ex2.Message.Contains("SQL logic error"))
+                if (ex.Message.Contains("SQL logic error"))
                 {
-                    Common.ErrorLogger.LogError(_logger, "Sales Invoice", ex2.Message + "^");
+                    Common.ErrorLogger.LogError(_logger, "Sales Invoice", ex.Message + "^");
                     return;
                 }
                 throw;
