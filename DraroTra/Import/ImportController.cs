@@ -2304,9 +2304,9 @@ namespace DraroTra.Import
                         }
                     }
                     XmlNodeList outstandings = document.SelectNodes("//BODY//DATA//COLLECTION//LEDGER");
-                    // companyGuid holds company.Id, while the rows below are keyed by
+                    // companyId holds company.Id, while the rows below are keyed by
                     // company.Guid.
-                    var companyGuid = company.Id;
+                    var companyId = company.Id;
 
                     _logMessage = "Received " + outstandings.Count + " customer outstanding from Tally";
                     LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
