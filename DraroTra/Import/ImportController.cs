@@ -2418,18 +2418,18 @@ namespace DraroTra.Import
                 using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     // The prefix list comes from the setting named by ItemMasterNameString. If
-                    // that setting row is absent, dateSetting is null and Value throws, which
+                    // that setting row is absent, productFilterSetting is null and Value throws, which
                     // lands in the catch below.
-                    Settings dateSetting = uow.Settings.GetList().Where(s => s.Key == TextMessageHelper.ItemMasterNameString).FirstOrDefault();
+                    Settings productFilterSetting = uow.Settings.GetList().Where(s => s.Key == TextMessageHelper.ItemMasterNameString).FirstOrDefault();
                     string[] prefixes = null;
 
-                    if(!string.IsNullOrEmpty(dateSetting.Value))
+                    if(!string.IsNullOrEmpty(productFilterSetting.Value))
                     {
                         // Prefixes may be separated by any run of spaces, commas or semicolons,
                         // e.g. "AB, CD;EF" gives AB, CD and EF. An empty value leaves prefixes
                         // null, which means every item is synced.
                         string pattern = @"[ ,;]+";
-                        prefixes = Regex.Split(dateSetting.Value, pattern);
+                        prefixes = Regex.Split(productFilterSetting.Value, pattern);
                     }
 
                     var company = uow.Company.GetList().Where(a => a.CompanyName == companyName).FirstOrDefault();
