@@ -2788,12 +2788,12 @@ namespace DraroTra.Import
                             // The from and to dates are both today, so only batches reported for
                             // the current day count. An item with batches on other days but none
                             // today is treated as having none.
-                            string tallyResponse2 = tallyConnector.GetStock(company.CompanyName, today, today, masterId);
-                            tallyResponse2 = tallyConnector.CleanInvalidXmlChars(tallyResponse2);
-                            ImportController._httpLogger.Trace("Stock xml -\n" + tallyResponse2);
+                            string stockResponse = tallyConnector.GetStock(company.CompanyName, today, today, masterId);
+                            stockResponse = tallyConnector.CleanInvalidXmlChars(stockResponse);
+                            ImportController._httpLogger.Trace("Stock xml -\n" + stockResponse);
                             ImportController._httpLogger.Trace("");
                             XmlDocument xdStocks = new XmlDocument();
-                            using (StringReader sreStocks = new StringReader(tallyResponse2))
+                            using (StringReader sreStocks = new StringReader(stockResponse))
                             {
                                 using (XmlTextReader xtrsock = new XmlTextReader(sreStocks)
                                 { Namespaces = false, XmlResolver = null })
