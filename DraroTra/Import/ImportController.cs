@@ -2857,11 +2857,11 @@ namespace DraroTra.Import
         /// records one posting confirmation per voucher. A null list only logs. An empty list logs
         /// the start and completion messages with no work in between.
         /// </summary>
-        public void UpdateReceipt(List<CustomerPayment> customerList)
+        public void UpdateReceipt(List<CustomerPayment> customerPayments)
         {
             try
             {
-                if (customerList == null)
+                if (customerPayments == null)
                 {
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|No Receipt entries found for Customer Payment Confirmation^");
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -2870,7 +2870,7 @@ namespace DraroTra.Import
                 {
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Syncing Receipt entries started for Customer Payment Confirmation^");
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
-                    foreach (CustomerPayment customerPayment in customerList)
+                    foreach (CustomerPayment customerPayment in customerPayments)
                     {
                         // Each payment gets its own unit of work, so the database work for one
                         // payment is disposed before the next payment starts.
