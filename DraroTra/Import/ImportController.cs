@@ -2925,14 +2925,14 @@ namespace DraroTra.Import
                                     xmlDocument.Load(xtr);
                                 }
                             }
-                            XmlNodeList items = xmlDocument.SelectNodes("//BODY//DATA//COLLECTION//VOUCHER");
-                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + items.Count.ToString() + " receipt invoices from Tally^");
+                            XmlNodeList vouchers = xmlDocument.SelectNodes("//BODY//DATA//COLLECTION//VOUCHER");
+                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + vouchers.Count.ToString() + " receipt invoices from Tally^");
                             ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
-                            foreach (XmlNode item in items)
+                            foreach (XmlNode voucher in vouchers)
                             {
-                                DateTime voucherDate = TallyUtil.ReadDate(item, "DATE", "YYYYMMDD");
-                                string voucherNo = TallyUtil.ReadString(item, "VOUCHERNUMBER");
-                                bool isOptional = TallyUtil.ReadBool(item, "ISOPTIONAL");
+                                DateTime voucherDate = TallyUtil.ReadDate(voucher, "DATE", "YYYYMMDD");
+                                string voucherNo = TallyUtil.ReadString(voucher, "VOUCHERNUMBER");
+                                bool isOptional = TallyUtil.ReadBool(voucher, "ISOPTIONAL");
                                 // Any existing confirmations for the same company, payment,
                                 // customer, voucher date and number are deleted first. Re-running
                                 // for the same day therefore replaces those rows instead of adding
