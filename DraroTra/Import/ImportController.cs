@@ -2941,7 +2941,7 @@ namespace DraroTra.Import
                                 {
                                     uow.CustomerPaymentPostingConfirmation.Delete(customerPaymentConfirmationRecord.Id);
                                 }
-                                CustomerPaymentPostingConfirmation customerPaymentConfirmationRecord2 = new CustomerPaymentPostingConfirmation
+                                CustomerPaymentPostingConfirmation newCustomerPaymentConfirmationRecord = new CustomerPaymentPostingConfirmation
                                 {
                                     CompanyId = customerPayment.CompanyId,
                                     ElmerenPaymentId = customerPayment.PaymentId,
@@ -2959,8 +2959,8 @@ namespace DraroTra.Import
                                 };
                                 // RetryCount is one more than the value the new object starts
                                 // with; with a default of 0, every newly added record starts at 1.
-                                customerPaymentConfirmationRecord2.RetryCount = customerPaymentConfirmationRecord2.RetryCount + 1m;
-                                uow.CustomerPaymentPostingConfirmation.Add(customerPaymentConfirmationRecord2);
+                                newCustomerPaymentConfirmationRecord.RetryCount = newCustomerPaymentConfirmationRecord.RetryCount + 1m;
+                                uow.CustomerPaymentPostingConfirmation.Add(newCustomerPaymentConfirmationRecord);
                                 ImportController._logger.Debug(string.Concat(new string[]
                                 {
                                     "ImportWorker|",
