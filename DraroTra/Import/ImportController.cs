@@ -3435,7 +3435,7 @@ namespace DraroTra.Import
                                     // AlterId -1 and a null VoucherGuid show that no Tally voucher
                                     // backs this status. IsPosted false keeps it apart from normal
                                     // posting results.
-                                    var filterObject = new OrderStatus()
+                                    var deletedOrderStatus = new OrderStatus()
                                     {
                                         OrderId = customerOrder.OrderId,
                                         ElmerenOrderId = customerOrder.ElmerenOrderId,
@@ -3451,7 +3451,7 @@ namespace DraroTra.Import
                                         VoucherGuid = null
                                     };
 
-                                    uow.OrderStatus.Add(filterObject);
+                                    uow.OrderStatus.Add(deletedOrderStatus);
                                 }
                             }
                         }
