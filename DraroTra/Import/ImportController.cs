@@ -926,12 +926,12 @@ namespace DraroTra.Import
                     {
                         if (customersList.Count() > 0)
                         {
-                            DataDB db6 = new DataDB(ConnectionType.SQLite, Session.ConnectionString, 6000);
+                            DataDB db = new DataDB(ConnectionType.SQLite, Session.ConnectionString, 6000);
                             // Single quotes are doubled so the GUID text is a valid SQL string
                             // literal. On a resync this zeroes every stored AlterId for the
                             // company, but maxAlterId stays 0 regardless.
                             string query = String.Format("UPDATE Customers SET AlterId = 0 WHERE CompanyId = '{0}';", ("" + company.Guid).Replace("'", "''"));
-                            db6.ReturnDataTable(query);
+                            db.ReturnDataTable(query);
                         }
                     }
                     else
@@ -1913,8 +1913,8 @@ namespace DraroTra.Import
                             var salesInvoiceWithNoItem = unitOfWork.SalesInvoice.GetList().Where(p => p.SalesInvoiceId == salesInvoiceId).FirstOrDefault();
                             if (salesInvoiceWithNoItem != null)
                             {
-                                var chargesTotal = unitOfWork.SalesInvoiceItemLines.GetList().Where(p => p.InvoiceId == salesInvoiceId).FirstOrDefault();
-                                if (chargesTotal == null)
+                                var firstItemLine = unitOfWork.SalesInvoiceItemLines.GetList().Where(p => p.InvoiceId == salesInvoiceId).FirstOrDefault();
+                                if (firstItemLine == null)
                                 {
                                     //SalesInvoice added with no item present.
                                     foreach (var taxAndCharges in unitOfWork.TaxAndChargesLines.GetList().Where(p => p.SalesInvoiceId == salesInvoiceId).ToList())
@@ -2076,11 +2076,11 @@ namespace DraroTra.Import
                 }
                 // The same startDate and endDate go to Tally, so its voucher set covers the range
                 // the database list was filtered on.
-                string invoice = tally.GetInvoice(company.CompanyName, "GUID,ALTERID,MASTERID,REMOTEID,DATE,NARRATION,VOUCHERTYPENAME,\r\n            VOUCHERNUMBER,REFERENCE,REFERENCEDATE,PARTYLEDGERNAME,PARTYPINCODE,ISOPTIONAL,ISCANCELLED,\r\n            ISDELETED,EFFECTIVEDATE,ALTEREDON,STATENAME,COUNTRYOFRESIDENCE,PARTYGSTIN,CURRENCYNAME,CONSIGNEEGSTIN,\r\n            BASICSHIPDOCUMENTNO,BASICORDERREF,BASICSHIPVESSELNO,BASICDUEDATEOFPYMT,BASICBASEPARTYNAME,BASICBUYERNAME,\r\n            CONSIGNEEPINNUMBER,CONSIGNEESTATENAME,CONSIGNEECOUNTRYNAME,CONSIGNEEPINCODE,BUYERADDRESSTYPE,BASICBUYERADDRESS.*,\r\n            ADDRESS.*,BILLOFLADINGNO,PARTYADDRESSTYPE,BASICORDERTERMS.LIST,\r\n            PartyLedgerGuid,\r\n            INVOICEORDERLIST.LIST,\r\n            ALLINVENTORYENTRIES.StockItemGuid,\r\n            ALLLEDGERENTRIES.LEDGERNAME,\r\n            ALLLEDGERENTRIES.LedgerMasterID,\r\n            ALLLEDGERENTRIES.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.STOCKITEMNAME,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.StockItemGuid,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ACTUALQTY,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.RATE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.BATCHALLOCATIONS.*,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.DISCOUNT,\r\n            ALLLEDGERENTRIES.LedgerTaxType,ALLLEDGERENTRIES.LedgerTaxRate", startDate, endDate, -1);
-                invoice = tally.CleanInvalidXmlChars(invoice);
+                string invoiceXml = tally.GetInvoice(company.CompanyName, "GUID,ALTERID,MASTERID,REMOTEID,DATE,NARRATION,VOUCHERTYPENAME,\r\n            VOUCHERNUMBER,REFERENCE,REFERENCEDATE,PARTYLEDGERNAME,PARTYPINCODE,ISOPTIONAL,ISCANCELLED,\r\n            ISDELETED,EFFECTIVEDATE,ALTEREDON,STATENAME,COUNTRYOFRESIDENCE,PARTYGSTIN,CURRENCYNAME,CONSIGNEEGSTIN,\r\n            BASICSHIPDOCUMENTNO,BASICORDERREF,BASICSHIPVESSELNO,BASICDUEDATEOFPYMT,BASICBASEPARTYNAME,BASICBUYERNAME,\r\n            CONSIGNEEPINNUMBER,CONSIGNEESTATENAME,CONSIGNEECOUNTRYNAME,CONSIGNEEPINCODE,BUYERADDRESSTYPE,BASICBUYERADDRESS.*,\r\n            ADDRESS.*,BILLOFLADINGNO,PARTYADDRESSTYPE,BASICORDERTERMS.LIST,\r\n            PartyLedgerGuid,\r\n            INVOICEORDERLIST.LIST,\r\n            ALLINVENTORYENTRIES.StockItemGuid,\r\n            ALLLEDGERENTRIES.LEDGERNAME,\r\n            ALLLEDGERENTRIES.LedgerMasterID,\r\n            ALLLEDGERENTRIES.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.STOCKITEMNAME,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.StockItemGuid,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ISDEEMEDPOSITIVE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.ACTUALQTY,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.RATE,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.AMOUNT,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.BATCHALLOCATIONS.*,\r\n            ALLLEDGERENTRIES.INVENTORYALLOCATIONS.DISCOUNT,\r\n            ALLLEDGERENTRIES.LedgerTaxType,ALLLEDGERENTRIES.LedgerTaxRate", startDate, endDate, -1);
+                invoiceXml = tally.CleanInvalidXmlChars(invoiceXml);
                 // This exact connectivity error text returns before any comparison. Without this,
                 // an empty GUID list would mark every invoice in the range as deleted.
-                if (invoice == "<ERROR>Unable to connect to the remote server</ERROR>")
+                if (invoiceXml == "<ERROR>Unable to connect to the remote server</ERROR>")
                 {
                     _logger.Error("Sync deletion for transactions is stopping due to Tally connectivity error");
                     _logger.Error("");
@@ -2088,19 +2088,19 @@ namespace DraroTra.Import
                 }
                 // Any other error or unknown request response also returns early, so a failed
                 // fetch never marks an invoice deleted.
-                if (invoice.Contains("<ERROR>") || invoice.ToLower().Contains("unknown request"))
+                if (invoiceXml.Contains("<ERROR>") || invoiceXml.ToLower().Contains("unknown request"))
                 {
                     _logger.Error("Response from tally:");
-                    _logger.Error(invoice);
+                    _logger.Error(invoiceXml);
                     _logger.Error(" ");
                     _logger.Error("ERROR in connecting with Tally to retrieve transaction list");
                     _logger.Error(" ");
                     return;
                 }
-                _httpLogger.Trace("Sales Invoice xml -\n" + invoice);
+                _httpLogger.Trace("Sales Invoice xml -\n" + invoiceXml);
                 _httpLogger.Trace("");
                 XmlDocument document = new XmlDocument();
-                using (TextReader reader = new StringReader(invoice))
+                using (TextReader reader = new StringReader(invoiceXml))
                 {
                     // Namespace processing is off so prefixed tag names in Tally's output still
                     // load. A null resolver stops external entities and DTDs from being fetched.
@@ -2119,41 +2119,41 @@ namespace DraroTra.Import
                     string text = TallyUtil.ReadString(node, "GUID");
                     guids.Add(text);
                 }
-                foreach (SalesInvoice invoice2 in list)
+                foreach (SalesInvoice invoice in list)
                 {
                     // A GUID missing from the response means deleted. The match is an exact,
                     // case-sensitive string comparison against SalesInvoiceId.
-                    if (!guids.Contains(invoice2.SalesInvoiceId))
+                    if (!guids.Contains(invoice.SalesInvoiceId))
                     {
                         // IsPosted is cleared along with setting IsDeleted, so the invoice counts
                         // as not posted after the deletion.
-                        invoice2.IsDeleted = true;
-                        invoice2.IsPosted = false;
-                        _logger.Debug("ImportWorker|" + Common.Session.UserName + "|Sales Invoice No. : " + invoice2.SalesInvoiceNo + " is marked deleted as not found in tally for Company: " + company.CompanyName + "^");
+                        invoice.IsDeleted = true;
+                        invoice.IsPosted = false;
+                        _logger.Debug("ImportWorker|" + Common.Session.UserName + "|Sales Invoice No. : " + invoice.SalesInvoiceNo + " is marked deleted as not found in tally for Company: " + company.CompanyName + "^");
                         _logger.Debug("ImportWorker|" + Common.Session.UserName + "|^");
                         // Lines are matched by company GUID and the invoice's SalesInvoiceId,
                         // which is the same value compared against Tally's GUIDs.
-                        foreach (SalesInvoiceItemLines item in uow.SalesInvoiceItemLines.GetList().Where(gj => gj.CompanyId == company.Guid && gj.InvoiceId == invoice2.SalesInvoiceId).ToList())
+                        foreach (SalesInvoiceItemLines item in uow.SalesInvoiceItemLines.GetList().Where(gj => gj.CompanyId == company.Guid && gj.InvoiceId == invoice.SalesInvoiceId).ToList())
                         {
                             item.IsDeleted = true;
                             uow.SalesInvoiceItemLines.Update(item);
                         }
-                        foreach (TaxAndChargesLines item2 in uow.TaxAndChargesLines.GetList().Where(gk => gk.CompanyId == company.Guid && gk.SalesInvoiceId == invoice2.SalesInvoiceId).ToList())
+                        foreach (TaxAndChargesLines chargeLine in uow.TaxAndChargesLines.GetList().Where(gk => gk.CompanyId == company.Guid && gk.SalesInvoiceId == invoice.SalesInvoiceId).ToList())
                         {
-                            item2.IsDeleted = true;
-                            uow.TaxAndChargesLines.Update(item2);
+                            chargeLine.IsDeleted = true;
+                            uow.TaxAndChargesLines.Update(chargeLine);
                         }
-                        uow.SalesInvoice.Update(invoice2);
+                        uow.SalesInvoice.Update(invoice);
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 // Errors whose message contains "SQL logic error" are logged and swallowed. Every
                 // other exception, including the Tally state checks above, goes to the caller.
-                if (ex2.Message.Contains("SQL logic error"))
+                if (ex.Message.Contains("SQL logic error"))
                 {
-                    Common.ErrorLogger.LogError(_logger, "Sales Invoice", ex2.Message + "^");
+                    Common.ErrorLogger.LogError(_logger, "Sales Invoice", ex.Message + "^");
                     return;
                 }
                 throw;
@@ -2198,19 +2198,19 @@ namespace DraroTra.Import
                         SaveSyncStatusInDb(uow, syncStatus, SyncStatusCondition.TallyError);
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|^");
-                        var message1 = "Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        var message2 = "Failed. Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, message2);
-                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Open Check", false, message1);
-                        _logMessage = message1;
+                        var message = "Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        var status = "Failed. Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, status);
+                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Open Check", false, message);
+                        _logMessage = message;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
-                        throw new Exception(message1);
+                        throw new Exception(message);
                     }
                     else if (Common.Session.IsTallyOpen)
                     {
-                        var message2 = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, message2);
-                        _logMessage = message2;
+                        var status = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, status);
+                        _logMessage = status;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                     }
 
@@ -2222,19 +2222,19 @@ namespace DraroTra.Import
                         SaveSyncStatusInDb(uow, syncStatus, SyncStatusCondition.TallyError);
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|^");
-                        var message1 = "Failed. Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        var message2 = "Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally License Check", false, message2);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, message1);
-                        _logMessage = message2;
+                        var status = "Failed. Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        var message = "Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally License Check", false, message);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, status);
+                        _logMessage = message;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
-                        throw new Exception(message2);
+                        throw new Exception(message);
                     }
                     else if (!Common.Session.TallyIsEducational)
                     {
-                        var message2 = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, message2);
-                        _logMessage = message2;
+                        var status = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, status);
+                        _logMessage = status;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                     }
 
@@ -2246,19 +2246,19 @@ namespace DraroTra.Import
                         SaveSyncStatusInDb(uow, syncStatus, SyncStatusCondition.TallyError);
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|^");
-                        var message1 = "Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
-                        var message2 = "Failed. Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, message2);
-                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Company Open Check", false, message1);
-                        _logMessage = message1;
+                        var message = "Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
+                        var status = "Failed. Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, status);
+                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Company Open Check", false, message);
+                        _logMessage = message;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                         throw new Exception("Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort);
                     }
                     else if (Common.Session.IsCompanyOpen)
                     {
-                        var message2 = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, message2);
-                        _logMessage = message2;
+                        var status = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, status);
+                        _logMessage = status;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                     }
 
@@ -2304,9 +2304,9 @@ namespace DraroTra.Import
                         }
                     }
                     XmlNodeList outstandings = document.SelectNodes("//BODY//DATA//COLLECTION//LEDGER");
-                    // companyGuid holds company.Id, while the rows below are keyed by
+                    // companyId holds company.Id, while the rows below are keyed by
                     // company.Guid.
-                    var companyGuid = company.Id;
+                    var companyId = company.Id;
 
                     _logMessage = "Received " + outstandings.Count + " customer outstanding from Tally";
                     LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
@@ -2361,8 +2361,8 @@ namespace DraroTra.Import
                     }
                     // The day status records the count of ledgers received, which equals the
                     // number of rows added.
-                    var message3 = "Success. Total Customer Outstandings synced -  " + outstandings.Count + " .Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                    SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, message3);
+                    var dayStatus = "Success. Total Customer Outstandings synced -  " + outstandings.Count + " .Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                    SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, dayStatus);
                     _logMessage = "Total Customer Outstanding saved in database is - " + outstandings?.Count;
                     LiveLoggingToNewRelic(companyName, "Item Sync", _functionality, _logMessage);
                     _logMessage = "Sync Completed for Customer Outstanding ";
@@ -2391,8 +2391,8 @@ namespace DraroTra.Import
                         // its data are already gone.
                         Company company = uow.Company.GetList().Where(gm => gm.CompanyName == companyName).FirstOrDefault();
                         IEnumerable<DayStatus> dayStatuses = uow.DayStatus.GetList().Where(gq => gq.CompanyId == company.Guid);
-                        var message2 = "Failed. " + ex.Message;
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, message2);
+                        var status = "Failed. " + ex.Message;
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, status);
 
                         throw;
                     }
@@ -2418,18 +2418,18 @@ namespace DraroTra.Import
                 using (var uow = new UnitOfWork(Session.ConnectionString, ConnectionType.SQLite))
                 {
                     // The prefix list comes from the setting named by ItemMasterNameString. If
-                    // that setting row is absent, dateSetting is null and Value throws, which
+                    // that setting row is absent, productFilterSetting is null and Value throws, which
                     // lands in the catch below.
-                    Settings dateSetting = uow.Settings.GetList().Where(s => s.Key == TextMessageHelper.ItemMasterNameString).FirstOrDefault();
+                    Settings productFilterSetting = uow.Settings.GetList().Where(s => s.Key == TextMessageHelper.ItemMasterNameString).FirstOrDefault();
                     string[] prefixes = null;
 
-                    if(!string.IsNullOrEmpty(dateSetting.Value))
+                    if(!string.IsNullOrEmpty(productFilterSetting.Value))
                     {
                         // Prefixes may be separated by any run of spaces, commas or semicolons,
                         // e.g. "AB, CD;EF" gives AB, CD and EF. An empty value leaves prefixes
                         // null, which means every item is synced.
                         string pattern = @"[ ,;]+";
-                        prefixes = Regex.Split(dateSetting.Value, pattern);
+                        prefixes = Regex.Split(productFilterSetting.Value, pattern);
                     }
 
                     var company = uow.Company.GetList().Where(a => a.CompanyName == companyName).FirstOrDefault();
@@ -2788,12 +2788,12 @@ namespace DraroTra.Import
                             // The from and to dates are both today, so only batches reported for
                             // the current day count. An item with batches on other days but none
                             // today is treated as having none.
-                            string tallyResponse2 = tallyConnector.GetStock(company.CompanyName, today, today, masterId);
-                            tallyResponse2 = tallyConnector.CleanInvalidXmlChars(tallyResponse2);
-                            ImportController._httpLogger.Trace("Stock xml -\n" + tallyResponse2);
+                            string stockResponse = tallyConnector.GetStock(company.CompanyName, today, today, masterId);
+                            stockResponse = tallyConnector.CleanInvalidXmlChars(stockResponse);
+                            ImportController._httpLogger.Trace("Stock xml -\n" + stockResponse);
                             ImportController._httpLogger.Trace("");
                             XmlDocument xdStocks = new XmlDocument();
-                            using (StringReader sreStocks = new StringReader(tallyResponse2))
+                            using (StringReader sreStocks = new StringReader(stockResponse))
                             {
                                 using (XmlTextReader xtrsock = new XmlTextReader(sreStocks)
                                 { Namespaces = false, XmlResolver = null })
@@ -2857,11 +2857,11 @@ namespace DraroTra.Import
         /// records one posting confirmation per voucher. A null list only logs. An empty list logs
         /// the start and completion messages with no work in between.
         /// </summary>
-        public void UpdateReceipt(List<CustomerPayment> customerList)
+        public void UpdateReceipt(List<CustomerPayment> customerPayments)
         {
             try
             {
-                if (customerList == null)
+                if (customerPayments == null)
                 {
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|No Receipt entries found for Customer Payment Confirmation^");
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
@@ -2870,7 +2870,7 @@ namespace DraroTra.Import
                 {
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Syncing Receipt entries started for Customer Payment Confirmation^");
                     ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
-                    foreach (CustomerPayment customerPayment in customerList)
+                    foreach (CustomerPayment customerPayment in customerPayments)
                     {
                         // Each payment gets its own unit of work, so the database work for one
                         // payment is disposed before the next payment starts.
@@ -2925,14 +2925,14 @@ namespace DraroTra.Import
                                     xmlDocument.Load(xtr);
                                 }
                             }
-                            XmlNodeList items = xmlDocument.SelectNodes("//BODY//DATA//COLLECTION//VOUCHER");
-                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + items.Count.ToString() + " receipt invoices from Tally^");
+                            XmlNodeList vouchers = xmlDocument.SelectNodes("//BODY//DATA//COLLECTION//VOUCHER");
+                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + vouchers.Count.ToString() + " receipt invoices from Tally^");
                             ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
-                            foreach (XmlNode item in items)
+                            foreach (XmlNode voucher in vouchers)
                             {
-                                DateTime voucherDate = TallyUtil.ReadDate(item, "DATE", "YYYYMMDD");
-                                string voucherNo = TallyUtil.ReadString(item, "VOUCHERNUMBER");
-                                bool isOptional = TallyUtil.ReadBool(item, "ISOPTIONAL");
+                                DateTime voucherDate = TallyUtil.ReadDate(voucher, "DATE", "YYYYMMDD");
+                                string voucherNo = TallyUtil.ReadString(voucher, "VOUCHERNUMBER");
+                                bool isOptional = TallyUtil.ReadBool(voucher, "ISOPTIONAL");
                                 // Any existing confirmations for the same company, payment,
                                 // customer, voucher date and number are deleted first. Re-running
                                 // for the same day therefore replaces those rows instead of adding
@@ -2941,7 +2941,7 @@ namespace DraroTra.Import
                                 {
                                     uow.CustomerPaymentPostingConfirmation.Delete(customerPaymentConfirmationRecord.Id);
                                 }
-                                CustomerPaymentPostingConfirmation customerPaymentConfirmationRecord2 = new CustomerPaymentPostingConfirmation
+                                CustomerPaymentPostingConfirmation newCustomerPaymentConfirmationRecord = new CustomerPaymentPostingConfirmation
                                 {
                                     CompanyId = customerPayment.CompanyId,
                                     ElmerenPaymentId = customerPayment.PaymentId,
@@ -2959,8 +2959,8 @@ namespace DraroTra.Import
                                 };
                                 // RetryCount is one more than the value the new object starts
                                 // with; with a default of 0, every newly added record starts at 1.
-                                customerPaymentConfirmationRecord2.RetryCount = customerPaymentConfirmationRecord2.RetryCount + 1m;
-                                uow.CustomerPaymentPostingConfirmation.Add(customerPaymentConfirmationRecord2);
+                                newCustomerPaymentConfirmationRecord.RetryCount = newCustomerPaymentConfirmationRecord.RetryCount + 1m;
+                                uow.CustomerPaymentPostingConfirmation.Add(newCustomerPaymentConfirmationRecord);
                                 ImportController._logger.Debug(string.Concat(new string[]
                                 {
                                     "ImportWorker|",
@@ -3435,7 +3435,7 @@ namespace DraroTra.Import
                                     // AlterId -1 and a null VoucherGuid show that no Tally voucher
                                     // backs this status. IsPosted false keeps it apart from normal
                                     // posting results.
-                                    var filterObject = new OrderStatus()
+                                    var deletedOrderStatus = new OrderStatus()
                                     {
                                         OrderId = customerOrder.OrderId,
                                         ElmerenOrderId = customerOrder.ElmerenOrderId,
@@ -3451,7 +3451,7 @@ namespace DraroTra.Import
                                         VoucherGuid = null
                                     };
 
-                                    uow.OrderStatus.Add(filterObject);
+                                    uow.OrderStatus.Add(deletedOrderStatus);
                                 }
                             }
                         }
