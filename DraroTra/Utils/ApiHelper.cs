@@ -1966,9 +1966,9 @@ namespace DraroTra.Utils
                         // The whole company table is loaded for each status entry. Entries whose
                         // company guid is not found are logged and left out of the post, so their
                         // local records are never updated.
-                        var orderStatusFirst = unitOfWork.Company.GetList().Where(x => x.Guid == status.CompanyId).FirstOrDefault();
+                        var company = unitOfWork.Company.GetList().Where(x => x.Guid == status.CompanyId).FirstOrDefault();
 
-                        if (orderStatusFirst != null)
+                        if (company != null)
                         {
                             _logger.Debug("ApiHelper|" + Session.UserName + "|Processing Order Status: Order No is - " + status.OrderId + " and Company Id - " + status.CompanyId + "^");
                             _logger.Debug("ApiHelper|" + Session.UserName + "|^");
