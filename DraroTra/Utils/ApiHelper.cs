@@ -1075,11 +1075,11 @@ namespace DraroTra.Utils
 
                     // This string is only sent to live logging. PostData receives the list itself
                     // and does its own serialization.
-                    string queryString = JsonConvert.SerializeObject(stockArray);
+                    string stockRequest = JsonConvert.SerializeObject(stockArray);
 
                     _logMessage = "Item json body";
                     LiveLoggingToNewRelic(_companyName, "Stock Post", _functionality, _logMessage);
-                    _logMessage = queryString;
+                    _logMessage = stockRequest;
                     LiveLoggingToNewRelic(_companyName, "Stock Post", _functionality, _logMessage);
 
                     ApiResponse apiResponse = new ApiResponse();
