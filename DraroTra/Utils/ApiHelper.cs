@@ -1075,11 +1075,11 @@ namespace DraroTra.Utils
 
                     // This string is only sent to live logging. PostData receives the list itself
                     // and does its own serialization.
-                    string queryString = JsonConvert.SerializeObject(stockArray);
+                    string stockRequest = JsonConvert.SerializeObject(stockArray);
 
                     _logMessage = "Item json body";
                     LiveLoggingToNewRelic(_companyName, "Stock Post", _functionality, _logMessage);
-                    _logMessage = queryString;
+                    _logMessage = stockRequest;
                     LiveLoggingToNewRelic(_companyName, "Stock Post", _functionality, _logMessage);
 
                     ApiResponse apiResponse = new ApiResponse();
@@ -1966,9 +1966,9 @@ namespace DraroTra.Utils
                         // The whole company table is loaded for each status entry. Entries whose
                         // company guid is not found are logged and left out of the post, so their
                         // local records are never updated.
-                        var orderStatusFirst = unitOfWork.Company.GetList().Where(x => x.Guid == status.CompanyId).FirstOrDefault();
+                        var company = unitOfWork.Company.GetList().Where(x => x.Guid == status.CompanyId).FirstOrDefault();
 
-                        if (orderStatusFirst != null)
+                        if (company != null)
                         {
                             _logger.Debug("ApiHelper|" + Session.UserName + "|Processing Order Status: Order No is - " + status.OrderId + " and Company Id - " + status.CompanyId + "^");
                             _logger.Debug("ApiHelper|" + Session.UserName + "|^");
