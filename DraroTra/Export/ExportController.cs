@@ -58,7 +58,7 @@ namespace DraroTra.Export
         #endregion
 
         #region Customer Order
-        public string PostCustomerOrderToTally(CustomerOrder customerOrder, Company companyId)
+        public string PostCustomerOrderToTally(CustomerOrder customerOrder, Company company)
         {
             _logger.Info($"ImportWorker|{Session.UserName}|" + string.Format("Starting posting Customer Order to Tally: {0} dt. {1}., Order ID: {2}", customerOrder.OrderNo, customerOrder.OrderDate, customerOrder.OrderId) + "^");
             _logger.Info($"ImportWorker|{Session.UserName}|^");
@@ -73,9 +73,9 @@ namespace DraroTra.Export
                     IEnumerable<DayStatus> dayStatuses = uow.DayStatus.GetList().Where(x => !x.IsPostedToNewRelic &&
                                                                                             !x.IsPostedToElmeRen &&
                                                                                             x.TimeStamp.Date == DateTime.Now.Date &&
-                                                                                            x.CompanyId == companyId.Guid);
+                                                                                            x.CompanyId == company.Guid);
 
-                    // The company is looked up by the order's own company id, not by the companyId
+                    // The company is looked up by the order's own company id, not by the company
                     // argument. If nothing matches, the first use of CompanyName throws and the
                     // exception is logged in the catch block.
                     var linkedTallyCompany = uow.Company.GetList().Where(x => x.Guid == customerOrder.TallyCompanyId).FirstOrDefault();
@@ -428,7 +428,7 @@ namespace DraroTra.Export
                 _alertLog.Fatal($"ImportWorker|{Session.UserName}|^");
                 // The argument's company name is used because the linked company may be the very
                 // thing that failed to load.
-                SendStatusToDataGridViewAndNewRelic(companyId.CompanyName, "Customer Order Post", false, ex.Message);
+                SendStatusToDataGridViewAndNewRelic(company.CompanyName, "Customer Order Post", false, ex.Message);
             }
 
             return response;
@@ -436,7 +436,7 @@ namespace DraroTra.Export
         #endregion
 
         #region Customer payment
-        public string PostCustomerPaymentToTally(CustomerPayment customerPayment, Company companyId)
+        public string PostCustomerPaymentToTally(CustomerPayment customerPayment, Company company)
         {
             _logger.Info("ImportWorker|" + Session.UserName + "|" + string.Format("Starting posting Customer payment to Tally: {0} dt. {1}., Customer payment ID: {2}", customerPayment.PaymentReference, customerPayment.PaymentDate, customerPayment.PaymentId) + "^");
             _logger.Info($"ImportWorker|{Session.UserName}|^");
@@ -448,7 +448,7 @@ namespace DraroTra.Export
                     IEnumerable<DayStatus> dayStatuses = uow.DayStatus.GetList().Where(x => !x.IsPostedToNewRelic &&
                                                                                             !x.IsPostedToElmeRen &&
                                                                                             x.TimeStamp.Date == DateTime.Now.Date &&
-                                                                                            x.CompanyId == companyId.Guid);
+                                                                                            x.CompanyId == company.Guid);
 
                     var linkedTallyCompany = uow.Company.GetList().Where(x => x.Guid == customerPayment.CompanyId).FirstOrDefault();
 
@@ -672,7 +672,7 @@ namespace DraroTra.Export
                 _logger.Fatal("ImportWorker|" + Session.UserName + "|^");
                 _alertLog.Fatal("ImportWorker|" + Session.UserName + "|" + ex + "^");
                 _alertLog.Fatal("ImportWorker|" + Session.UserName + "|^");
-                SendStatusToDataGridViewAndNewRelic(companyId.CompanyName, "Customer Payment Post", false, ex.Message);
+                SendStatusToDataGridViewAndNewRelic(company.CompanyName, "Customer Payment Post", false, ex.Message);
             }
 
             return response;
