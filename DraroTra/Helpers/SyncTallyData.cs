@@ -215,9 +215,9 @@ namespace DraroTra.Helpers
                                 var exportController = new ExportController();
                                 _logger.Info("ImportWorker|" + Session.UserName + "|Initiating Customer Order entries posting to Tally^");
                                 _logger.Info("ImportWorker|" + Session.UserName + "|^");
-                                foreach (var customer in customerOrdersToRepost)
+                                foreach (var customerOrder in customerOrdersToRepost)
                                 {
-                                    exportController.PostCustomerOrderToTally(customer, company);
+                                    exportController.PostCustomerOrderToTally(customerOrder, company);
                                 }
 
                                 // This count covers posted orders for every company, not just the
@@ -254,9 +254,9 @@ namespace DraroTra.Helpers
                                 var exportController = new ExportController();
                                 _logger.Info("ImportWorker|" + Session.UserName + "|Initiating Customer Payment (Receipt) entries posting to Tally^");
                                 _logger.Info("ImportWorker|" + Session.UserName + "|^");
-                                foreach (var customer in customerPaymentToRepost)
+                                foreach (var customerPayment in customerPaymentToRepost)
                                 {
-                                    exportController.PostCustomerPaymentToTally(customer, company);
+                                    exportController.PostCustomerPaymentToTally(customerPayment, company);
                                 }
 
                                 // Like the order count, this counts posted payments across all
@@ -552,9 +552,9 @@ namespace DraroTra.Helpers
                         _logger.Info("ImportWorker|" + Session.UserName + "|Initiating Customer Order entries posting to Tally^");
                         _logger.Info("ImportWorker|" + Session.UserName + "|^");
 
-                        foreach (var customer in customerOrdersToRepost)
+                        foreach (var customerOrder in customerOrdersToRepost)
                         {
-                            exportController.PostCustomerOrderToTally(customer, company);
+                            exportController.PostCustomerOrderToTally(customerOrder, company);
                         }
 
                         var postedCustomerOrdersCount = uow.CustomerOrder.GetList().Where(x => x.IsPosted == true).Count();
@@ -599,9 +599,9 @@ namespace DraroTra.Helpers
                         _logger.Info("ImportWorker|" + Session.UserName + "|Initiating Customer Payment (Receipt) entries posting to Tally^");
                         _logger.Info("ImportWorker|" + Session.UserName + "|^");
 
-                        foreach (var customer in customerPaymentToRepost)
+                        foreach (var customerPayment in customerPaymentToRepost)
                         {
-                            exportController.PostCustomerPaymentToTally(customer, company);
+                            exportController.PostCustomerPaymentToTally(customerPayment, company);
                         }
 
                         var postedCustomerPaymentCount = uow.CustomerPayment.GetList().Where(x => x.IsPosted == true).Count();
