@@ -320,8 +320,8 @@ namespace DraroTra.Helpers
                             else
                             {
                                 IEnumerable<DayStatus> listCP = uow.DayStatus.GetList().Where(x => x.IsPostedToNewRelic == false && x.IsPostedToElmeRen == false && x.TimeStamp.Date == DateTime.Now.Date && x.CompanyId == company.Guid);
-                                string customerOutstandingStatusValue = "Process is not configured.";
-                                SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerPaymentPost, customerOutstandingStatusValue);
+                                string customerPaymentStatusValue = "Process is not configured.";
+                                SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerPaymentPost, customerPaymentStatusValue);
                             }
                             #endregion
 
@@ -355,8 +355,8 @@ namespace DraroTra.Helpers
                             else
                             {
                                 IEnumerable<DayStatus> listCP = uow.DayStatus.GetList().Where(x => x.IsPostedToNewRelic == false && x.IsPostedToElmeRen == false && x.TimeStamp.Date == DateTime.Now.Date && x.CompanyId == company.Guid);
-                                string customerOutstandingStatusValue = "Process is not configured.";
-                                SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerOrderPost, customerOutstandingStatusValue);
+                                string customerOrderStatusValue = "Process is not configured.";
+                                SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerOrderPost, customerOrderStatusValue);
                             }
                             #endregion
                             #region Sync Sales invoices
@@ -799,8 +799,8 @@ namespace DraroTra.Helpers
                         else
                         {
                             IEnumerable<DayStatus> listCP = uow.DayStatus.GetList().Where(x => x.IsPostedToNewRelic == false && x.IsPostedToElmeRen == false && x.TimeStamp.Date == DateTime.Now.Date && x.CompanyId == company.Guid);
-                            string customerOutstandingStatusValue = "Process is not configured.";
-                            SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerOrderPost, customerOutstandingStatusValue);
+                            string customerOrderStatusValue = "Process is not configured.";
+                            SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerOrderPost, customerOrderStatusValue);
                         }
                         #endregion
 
@@ -854,8 +854,8 @@ namespace DraroTra.Helpers
                         else
                         {
                             IEnumerable<DayStatus> listCP = uow.DayStatus.GetList().Where(x => x.IsPostedToNewRelic == false && x.IsPostedToElmeRen == false && x.TimeStamp.Date == DateTime.Now.Date && x.CompanyId == company.Guid);
-                            string customerOutstandingStatusValue = "Process is not configured.";
-                            SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerPaymentPost, customerOutstandingStatusValue);
+                            string customerPaymentStatusValue = "Process is not configured.";
+                            SaveDayStatusValueInDatabase(uow, listCP, TextMessageHelper.CustomerPaymentPost, customerPaymentStatusValue);
                         }
                         #endregion
                     }
