@@ -26,8 +26,7 @@ namespace DraroTra.Helpers
                 if (string.IsNullOrEmpty(textDateTime))
                 {
                     ErrorLogger.LogError(_logger, apiName, "Date format is empty for fieldname - " + fieldName + " in API " + apiName + " Response. Taking 2000,1,1 as default date.^");
-                    DateTime date1 = new DateTime(2000, 1, 1);
-                    return date1;
+                    return new DateTime(2000, 1, 1);
                 }
                 DateTime parseDate;
                 // Integers are OLE Automation day counts, e.g. 45000 is 15 March 2023; an
@@ -47,8 +46,7 @@ namespace DraroTra.Helpers
                 else if (!DateTime.TryParse(textDateTime, out parseDate) && !DateTime.TryParseExact(textDateTime, dates, new CultureInfo("en-US"), DateTimeStyles.None, out parseDate))
                 {
                     ErrorLogger.LogError(_logger, apiName, "Invalid date format - " + textDateTime + "  for fieldname - " + fieldName + " in API " + apiName + " Response. Taking 2000,1,1 as default date.^");
-                    DateTime date2 = new DateTime(2000, 1, 1);
-                    return date2;
+                    return new DateTime(2000, 1, 1);
                 }
                 return parseDate;
             }
@@ -57,8 +55,7 @@ namespace DraroTra.Helpers
                 // The trailing "^" matches the record delimiter used in the other log messages.
                 _logger.Fatal("ImportWorker|" + SessionC.UserName + "|" + ex + "^");
                 ErrorLogger.LogError(_logger, apiName, "Invalid date format - " + textDateTime + "  for fieldname - " + fieldName + " in API " + apiName + " Response. Taking 2000,1,1 as default date.^");
-                DateTime date3 = new DateTime(2000, 1, 1);
-                return date3;
+                return new DateTime(2000, 1, 1);
             }
         }
 
