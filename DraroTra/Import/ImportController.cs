@@ -2719,7 +2719,7 @@ namespace DraroTra.Import
                 Session.IsTallyOpen = true;
                 if (!tallyConnector.IsTallyOpen())
                 {
-                    ErrorLogger.LogError(ImportController._logger, "Stocks", "Tally is not open for IP - " + Session.TallyIp + ", PORT - " + Session.TallyPort + "^");
+                    ErrorLogger.LogError(_logger, "Stocks", "Tally is not open for IP - " + Session.TallyIp + ", PORT - " + Session.TallyPort + "^");
                     Session.IsTallyOpen = false;
                     throw new Exception("Tally is not open for IP - " + Session.TallyIp + ", PORT - " + Session.TallyPort);
                 }
@@ -2735,7 +2735,7 @@ namespace DraroTra.Import
                 Session.IsCompanyOpen = true;
                 if (!tallyConnector.IsCompanyOpenInTally(company.CompanyName))
                 {
-                    ErrorLogger.LogError(ImportController._logger, "Stocks", "Checking deleted Stocks error - Company " + company.CompanyName + " is not open in tally for IP - " + Session.TallyIp + " and PORT - " + Session.TallyPort + "^");
+                    ErrorLogger.LogError(_logger, "Stocks", "Checking deleted Stocks error - Company " + company.CompanyName + " is not open in tally for IP - " + Session.TallyIp + " and PORT - " + Session.TallyPort + "^");
                     Session.IsCompanyOpen = false;
                     throw new Exception("Company " + company.CompanyName + " is not open in tally for IP - " + Session.TallyIp + " and PORT - " + Session.TallyPort);
                 }
@@ -2744,15 +2744,15 @@ namespace DraroTra.Import
                 // returns before fetching any masters or sending per-item stock requests.
                 if (uow.Stock.GetList().Where(a => a.CompanyId == company.Guid).ToList().Count == 0)
                 {
-                    ErrorLogger.LogError(ImportController._logger, "Stocks", "No stocks found in database for Company: " + company.CompanyName + "^");
+                    ErrorLogger.LogError(_logger, "Stocks", "No stocks found in database for Company: " + company.CompanyName + "^");
                     return;
                 }
                 string tallyResponse = tallyConnector.GetMasters(company.CompanyName, 0L, "Stock Item", "MASTERID,ALTERID,BASEUNITS,ADDITIONALUNITS,CATEGORY,DENOMINATOR,CONVERSION,MAILINGNAME.LIST,GUID,PARENT,LANGUAGENAME.LIST/NAME.LIST/");
                 // Tally output can contain characters that are not legal in XML, and
                 // XmlDocument.Load would throw on them, so they are stripped first.
                 tallyResponse = tallyConnector.CleanInvalidXmlChars(tallyResponse);
-                ImportController._httpLogger.Trace("Item xml -\n" + tallyResponse);
-                ImportController._httpLogger.Trace("");
+                _httpLogger.Trace("Item xml -\n" + tallyResponse);
+                _httpLogger.Trace("");
                 XmlDocument xmlDocument = new XmlDocument();
                 using (StringReader sreTally = new StringReader(tallyResponse))
                 {
@@ -2768,8 +2768,8 @@ namespace DraroTra.Import
                 // The double slashes match at any depth, so extra wrapper elements between BODY,
                 // DATA and COLLECTION do not hide items.
                 XmlNodeList stocks = xmlDocument.SelectNodes("//BODY//DATA//COLLECTION//STOCKITEM");
-                ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + stocks.Count.ToString() + " items from Tally^");
-                ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                _logger.Debug("ImportWorker|" + Session.UserName + "|Received " + stocks.Count.ToString() + " items from Tally^");
+                _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                 foreach (XmlNode stock in stocks)
                 {
                     string name = TallyUtil.ReadAttribute(stock, "NAME");
@@ -2777,21 +2777,21 @@ namespace DraroTra.Import
                     string itemGuid = TallyUtil.ReadString(stock, "GUID");
                     if (name == "TestItemSample")
                     {
-                        ImportController._logger.Info("TestItemSample");
+                        _logger.Info("TestItemSample");
                     }
                     // Items without a NAME attribute are skipped entirely and never cause stock to
                     // be flagged.
                     if (!string.IsNullOrEmpty(name))
                     {
-                        if (productNames == null || ImportController.IsProductNameMatched(name, productNames))
+                        if (productNames == null || IsProductNameMatched(name, productNames))
                         {
                             // The from and to dates are both today, so only batches reported for
                             // the current day count. An item with batches on other days but none
                             // today is treated as having none.
                             string stockResponse = tallyConnector.GetStock(company.CompanyName, today, today, masterId);
                             stockResponse = tallyConnector.CleanInvalidXmlChars(stockResponse);
-                            ImportController._httpLogger.Trace("Stock xml -\n" + stockResponse);
-                            ImportController._httpLogger.Trace("");
+                            _httpLogger.Trace("Stock xml -\n" + stockResponse);
+                            _httpLogger.Trace("");
                             XmlDocument xdStocks = new XmlDocument();
                             using (StringReader sreStocks = new StringReader(stockResponse))
                             {
@@ -2802,8 +2802,8 @@ namespace DraroTra.Import
                                 }
                             }
                             XmlNodeList xdStocksList = xdStocks.SelectNodes("//BODY//DATA//COLLECTION//BATCH");
-                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + xdStocksList.Count.ToString() + " stocks from Tally^");
-                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                            _logger.Debug("ImportWorker|" + Session.UserName + "|Received " + xdStocksList.Count.ToString() + " stocks from Tally^");
+                            _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                             // The local item must match on company, master id and GUID together.
                             // If the GUID differs for the same master id, no local item is found
                             // and its stock is left untouched.
@@ -2818,7 +2818,7 @@ namespace DraroTra.Import
                                     // This is a soft delete. The row stays in the table with
                                     // IsDeleted set and is written back through Update.
                                     stockRec.IsDeleted = true;
-                                    ImportController._logger.Debug(string.Concat(new string[]
+                                    _logger.Debug(string.Concat(new string[]
                                     {
                                         "ImportWorker|",
                                         Session.UserName,
@@ -2828,7 +2828,7 @@ namespace DraroTra.Import
                                         company.CompanyName,
                                         "^"
                                     }));
-                                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                                    _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                                     uow.Stock.Update(stockRec);
                                 }
                             }
@@ -2843,7 +2843,7 @@ namespace DraroTra.Import
                 // is rethrown with its stack trace intact.
                 if (ex.Message.Contains("SQL logic error"))
                 {
-                    ErrorLogger.LogError(ImportController._logger, "Stocks", ex.Message + "^");
+                    ErrorLogger.LogError(_logger, "Stocks", ex.Message + "^");
                 }
                 else
                 {
@@ -2863,13 +2863,13 @@ namespace DraroTra.Import
             {
                 if (customerPayments == null)
                 {
-                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|No Receipt entries found for Customer Payment Confirmation^");
-                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                    _logger.Debug("ImportWorker|" + Session.UserName + "|No Receipt entries found for Customer Payment Confirmation^");
+                    _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                 }
                 else
                 {
-                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Syncing Receipt entries started for Customer Payment Confirmation^");
-                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                    _logger.Debug("ImportWorker|" + Session.UserName + "|Syncing Receipt entries started for Customer Payment Confirmation^");
+                    _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                     foreach (CustomerPayment customerPayment in customerPayments)
                     {
                         // Each payment gets its own unit of work, so the database work for one
@@ -2882,7 +2882,7 @@ namespace DraroTra.Import
                             Company company = uow.Company.GetList().Where(a => a.Guid == customerPayment.CompanyId.ToString()).FirstOrDefault<Company>();
                             if (company == null)
                             {
-                                ErrorLogger.LogError(ImportController._logger, "Receipt", "Company " + customerPayment.CompanyId + " of Customer Payment " + customerPayment.PaymentId + " not found in database^");
+                                ErrorLogger.LogError(_logger, "Receipt", "Company " + customerPayment.CompanyId + " of Customer Payment " + customerPayment.PaymentId + " not found in database^");
                                 continue;
                             }
                             // Tally availability is re-checked for every payment, so a failure
@@ -2892,7 +2892,7 @@ namespace DraroTra.Import
                             Session.IsTallyOpen = true;
                             if (!tallyConnector.IsTallyOpen())
                             {
-                                ErrorLogger.LogError(ImportController._logger, "Receipt", "Tally is not open for IP - " + Session.TallyIp + ", PORT - " + Session.TallyPort + "^");
+                                ErrorLogger.LogError(_logger, "Receipt", "Tally is not open for IP - " + Session.TallyIp + ", PORT - " + Session.TallyPort + "^");
                                 Session.IsTallyOpen = false;
                                 throw new Exception("Tally is not open for IP - " + Session.TallyIp + ", PORT - " + Session.TallyPort);
                             }
@@ -2906,7 +2906,7 @@ namespace DraroTra.Import
                             Session.IsCompanyOpen = true;
                             if (!tallyConnector.IsCompanyOpenInTally(company.CompanyName))
                             {
-                                ErrorLogger.LogError(ImportController._logger, "Receipt", "Company " + company.CompanyName + " is not open in tally for IP - " + Session.TallyIp + " and PORT - " + Session.TallyPort + "^");
+                                ErrorLogger.LogError(_logger, "Receipt", "Company " + company.CompanyName + " is not open in tally for IP - " + Session.TallyIp + " and PORT - " + Session.TallyPort + "^");
                                 Session.IsCompanyOpen = false;
                                 throw new Exception("Company " + company.CompanyName + " is not open in tally for IP - " + Session.TallyIp + " and PORT - " + Session.TallyPort);
                             }
@@ -2914,8 +2914,8 @@ namespace DraroTra.Import
                             // dated that single day are returned.
                             string tallyResponse = tallyConnector.GetReceipts(company.CompanyName, customerPayment.ImportedOn, customerPayment.ImportedOn, "GUID,ALTERID,MASTERID,DATE,VOUCHERTYPENAME,\r\n            VOUCHERNUMBER,REFERENCE,REFERENCEDATE,PARTYLEDGERNAME,PARTYPINCODE,ISOPTIONAL,EFFECTIVEDATE");
                             tallyResponse = tallyConnector.CleanInvalidXmlChars(tallyResponse);
-                            ImportController._httpLogger.Trace("Receipt xml -\n" + tallyResponse);
-                            ImportController._httpLogger.Trace("");
+                            _httpLogger.Trace("Receipt xml -\n" + tallyResponse);
+                            _httpLogger.Trace("");
                             XmlDocument xmlDocument = new XmlDocument();
                             using (StringReader sreTally = new StringReader(tallyResponse))
                             {
@@ -2926,8 +2926,8 @@ namespace DraroTra.Import
                                 }
                             }
                             XmlNodeList vouchers = xmlDocument.SelectNodes("//BODY//DATA//COLLECTION//VOUCHER");
-                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Received " + vouchers.Count.ToString() + " receipt invoices from Tally^");
-                            ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                            _logger.Debug("ImportWorker|" + Session.UserName + "|Received " + vouchers.Count.ToString() + " receipt invoices from Tally^");
+                            _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                             foreach (XmlNode voucher in vouchers)
                             {
                                 DateTime voucherDate = TallyUtil.ReadDate(voucher, "DATE", "YYYYMMDD");
@@ -2961,7 +2961,7 @@ namespace DraroTra.Import
                                 // with; with a default of 0, every newly added record starts at 1.
                                 newCustomerPaymentConfirmationRecord.RetryCount = newCustomerPaymentConfirmationRecord.RetryCount + 1m;
                                 uow.CustomerPaymentPostingConfirmation.Add(newCustomerPaymentConfirmationRecord);
-                                ImportController._logger.Debug(string.Concat(new string[]
+                                _logger.Debug(string.Concat(new string[]
                                 {
                                     "ImportWorker|",
                                     Session.UserName,
@@ -2971,12 +2971,12 @@ namespace DraroTra.Import
                                     company.CompanyName,
                                     "^"
                                 }));
-                                ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                                _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                             }
                         }
                     }
-                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|Syncing Receipt entries completed for Customer Payment Confirmation^");
-                    ImportController._logger.Debug("ImportWorker|" + Session.UserName + "|^");
+                    _logger.Debug("ImportWorker|" + Session.UserName + "|Syncing Receipt entries completed for Customer Payment Confirmation^");
+                    _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                 }
             }
             catch (Exception ex)
@@ -2986,7 +2986,7 @@ namespace DraroTra.Import
                 // to the caller.
                 if (ex.Message.Contains("SQL logic error"))
                 {
-                    ErrorLogger.LogError(ImportController._logger, "Receipt", ex.Message + "^");
+                    ErrorLogger.LogError(_logger, "Receipt", ex.Message + "^");
                 }
                 else
                 {
