@@ -2747,7 +2747,7 @@ namespace DraroTra.Import
                     ErrorLogger.LogError(_logger, "Stocks", "No stocks found in database for Company: " + company.CompanyName + "^");
                     return;
                 }
-                string tallyResponse = tallyConnector.GetMasters(company.CompanyName, 0L, "Stock Item", "MASTERID,ALTERID,BASEUNITS,ADDITIONALUNITS,CATEGORY,DENOMINATOR,CONVERSION,MAILINGNAME.LIST,GUID,PARENT,LANGUAGENAME.LIST/NAME.LIST/");
+                string tallyResponse = tallyConnector.GetMasters(company.CompanyName, 0, "Stock Item", "MASTERID,ALTERID,BASEUNITS,ADDITIONALUNITS,CATEGORY,DENOMINATOR,CONVERSION,MAILINGNAME.LIST,GUID,PARENT,LANGUAGENAME.LIST/NAME.LIST/");
                 // Tally output can contain characters that are not legal in XML, and
                 // XmlDocument.Load would throw on them, so they are stripped first.
                 tallyResponse = tallyConnector.CleanInvalidXmlChars(tallyResponse);
@@ -2807,27 +2807,18 @@ namespace DraroTra.Import
                             // The local item must match on company, master id and GUID together.
                             // If the GUID differs for the same master id, no local item is found
                             // and its stock is left untouched.
-                            Items itemExists = uow.Items.GetList().Where((Items a) => a.CompanyId == company.Guid && a.MasterId == masterId && a.ItemId == itemGuid).FirstOrDefault<Items>();
+                            Items itemExists = uow.Items.GetList().Where(a => a.CompanyId == company.Guid && a.MasterId == masterId && a.ItemId == itemGuid).FirstOrDefault();
                             // Stock is flagged only when both conditions hold: Tally reports zero
                             // batches and the item exists locally. An unknown item with no batches
                             // changes nothing.
                             if (xdStocksList.Count == 0 && itemExists != null)
                             {
-                                foreach (Stock stockRec in uow.Stock.GetList().Where((Stock a) => a.CompanyId == company.Guid && a.ItemId == itemExists.ItemId).ToList<Stock>())
+                                foreach (Stock stockRec in uow.Stock.GetList().Where(a => a.CompanyId == company.Guid && a.ItemId == itemExists.ItemId).ToList())
                                 {
                                     // This is a soft delete. The row stays in the table with
                                     // IsDeleted set and is written back through Update.
                                     stockRec.IsDeleted = true;
-                                    _logger.Debug(string.Concat(new string[]
-                                    {
-                                        "ImportWorker|",
-                                        Session.UserName,
-                                        "|Stock for Item Name : ",
-                                        name,
-                                        " is marked deleted as not found in tally for Company: ",
-                                        company.CompanyName,
-                                        "^"
-                                    }));
+                                    _logger.Debug("ImportWorker|" + Session.UserName + "|Stock for Item Name : " + name + " is marked deleted as not found in tally for Company: " + company.CompanyName + "^");
                                     _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                                     uow.Stock.Update(stockRec);
                                 }
@@ -2879,7 +2870,7 @@ namespace DraroTra.Import
                             // The company is matched by comparing its Guid with the payment's
                             // CompanyId as text. A payment whose company is not stored is logged
                             // and skipped, and the remaining payments go on.
-                            Company company = uow.Company.GetList().Where(a => a.Guid == customerPayment.CompanyId.ToString()).FirstOrDefault<Company>();
+                            Company company = uow.Company.GetList().Where(a => a.Guid == customerPayment.CompanyId.ToString()).FirstOrDefault();
                             if (company == null)
                             {
                                 ErrorLogger.LogError(_logger, "Receipt", "Company " + customerPayment.CompanyId + " of Customer Payment " + customerPayment.PaymentId + " not found in database^");
@@ -2937,7 +2928,7 @@ namespace DraroTra.Import
                                 // customer, voucher date and number are deleted first. Re-running
                                 // for the same day therefore replaces those rows instead of adding
                                 // duplicates.
-                                foreach (CustomerPaymentPostingConfirmation customerPaymentConfirmationRecord in uow.CustomerPaymentPostingConfirmation.GetList().Where((CustomerPaymentPostingConfirmation a) => a.CompanyId == customerPayment.CompanyId && a.ElmerenPaymentId == customerPayment.PaymentId && a.CustomerId == customerPayment.CustomerId && a.VoucherDate == voucherDate && a.VoucherNo == voucherNo).ToList<CustomerPaymentPostingConfirmation>())
+                                foreach (CustomerPaymentPostingConfirmation customerPaymentConfirmationRecord in uow.CustomerPaymentPostingConfirmation.GetList().Where(a => a.CompanyId == customerPayment.CompanyId && a.ElmerenPaymentId == customerPayment.PaymentId && a.CustomerId == customerPayment.CustomerId && a.VoucherDate == voucherDate && a.VoucherNo == voucherNo).ToList())
                                 {
                                     uow.CustomerPaymentPostingConfirmation.Delete(customerPaymentConfirmationRecord.Id);
                                 }
@@ -2959,18 +2950,9 @@ namespace DraroTra.Import
                                 };
                                 // RetryCount is one more than the value the new object starts
                                 // with; with a default of 0, every newly added record starts at 1.
-                                newCustomerPaymentConfirmationRecord.RetryCount = newCustomerPaymentConfirmationRecord.RetryCount + 1m;
+                                newCustomerPaymentConfirmationRecord.RetryCount = newCustomerPaymentConfirmationRecord.RetryCount + 1;
                                 uow.CustomerPaymentPostingConfirmation.Add(newCustomerPaymentConfirmationRecord);
-                                _logger.Debug(string.Concat(new string[]
-                                {
-                                    "ImportWorker|",
-                                    Session.UserName,
-                                    "|Customer Payment entry added for Customer: ",
-                                    customerPayment.CustomerName,
-                                    ", Company : ",
-                                    company.CompanyName,
-                                    "^"
-                                }));
+                                _logger.Debug("ImportWorker|" + Session.UserName + "|Customer Payment entry added for Customer: " + customerPayment.CustomerName + ", Company : " + company.CompanyName + "^");
                                 _logger.Debug("ImportWorker|" + Session.UserName + "|^");
                             }
                         }
