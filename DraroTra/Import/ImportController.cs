@@ -2198,19 +2198,19 @@ namespace DraroTra.Import
                         SaveSyncStatusInDb(uow, syncStatus, SyncStatusCondition.TallyError);
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|^");
-                        var message = "Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        var status = "Failed. Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, status);
-                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Open Check", false, message);
-                        _logMessage = message;
+                        var message1 = "Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        var message2 = "Failed. Tally is not open for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, message2);
+                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Open Check", false, message1);
+                        _logMessage = message1;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
-                        throw new Exception(message);
+                        throw new Exception(message1);
                     }
                     else if (Common.Session.IsTallyOpen)
                     {
-                        var status = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, status);
-                        _logMessage = status;
+                        var message2 = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.TallyOpen, message2);
+                        _logMessage = message2;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                     }
 
@@ -2222,19 +2222,19 @@ namespace DraroTra.Import
                         SaveSyncStatusInDb(uow, syncStatus, SyncStatusCondition.TallyError);
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|^");
-                        var status = "Failed. Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        var message = "Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
-                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally License Check", false, message);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, status);
-                        _logMessage = message;
+                        var message1 = "Failed. Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        var message2 = "Tally is running in education mode for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort;
+                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally License Check", false, message2);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, message1);
+                        _logMessage = message2;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
-                        throw new Exception(message);
+                        throw new Exception(message2);
                     }
                     else if (!Common.Session.TallyIsEducational)
                     {
-                        var status = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, status);
-                        _logMessage = status;
+                        var message2 = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.EducationMode, message2);
+                        _logMessage = message2;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                     }
 
@@ -2246,19 +2246,19 @@ namespace DraroTra.Import
                         SaveSyncStatusInDb(uow, syncStatus, SyncStatusCondition.TallyError);
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + ", PORT - " + Common.Session.TallyPort + "^");
                         _outstanindgsLogger.Fatal("ImportWorker|" + Common.Session.UserName + "|^");
-                        var message = "Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
-                        var status = "Failed. Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, status);
-                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Company Open Check", false, message);
-                        _logMessage = message;
+                        var message1 = "Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
+                        var message2 = "Failed. Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort;
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, message2);
+                        SendStatusToDataGridViewAndNewRelic(companyName, "Tally Company Open Check", false, message1);
+                        _logMessage = message1;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                         throw new Exception("Company - '" + companyName + "' is not open in tally for IP - " + Common.Session.TallyIp + " and PORT - " + Common.Session.TallyPort);
                     }
                     else if (Common.Session.IsCompanyOpen)
                     {
-                        var status = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, status);
-                        _logMessage = status;
+                        var message2 = "Success. Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.CompanyOpen, message2);
+                        _logMessage = message2;
                         LiveLoggingToNewRelic(companyName, "Customer Outstanding Sync", _functionality, _logMessage);
                     }
 
@@ -2361,8 +2361,8 @@ namespace DraroTra.Import
                     }
                     // The day status records the count of ledgers received, which equals the
                     // number of rows added.
-                    var dayStatus = "Success. Total Customer Outstandings synced -  " + outstandings.Count + " .Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
-                    SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, dayStatus);
+                    var message3 = "Success. Total Customer Outstandings synced -  " + outstandings.Count + " .Last check time - " + DateTime.Now.ToString(_databaseDateTimeFormat, CultureInfo.InvariantCulture);
+                    SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, message3);
                     _logMessage = "Total Customer Outstanding saved in database is - " + outstandings?.Count;
                     LiveLoggingToNewRelic(companyName, "Item Sync", _functionality, _logMessage);
                     _logMessage = "Sync Completed for Customer Outstanding ";
@@ -2391,8 +2391,8 @@ namespace DraroTra.Import
                         // its data are already gone.
                         Company company = uow.Company.GetList().Where(gm => gm.CompanyName == companyName).FirstOrDefault();
                         IEnumerable<DayStatus> dayStatuses = uow.DayStatus.GetList().Where(gq => gq.CompanyId == company.Guid);
-                        var status = "Failed. " + ex.Message;
-                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, status);
+                        var message2 = "Failed. " + ex.Message;
+                        SaveDayStatusValueInDatabase(uow, dayStatuses, TextMessageHelper.OutStandingSync, message2);
 
                         throw;
                     }
